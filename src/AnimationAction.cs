@@ -1,0 +1,10 @@
+/// <summary>
+/// Picks which kind of animation change an event applies.
+/// </summary>
+public enum AnimationAction
+{
+    Play,
+    Stop,
+    ChangeAnimationLayer,
+    SetAnimationBool
+}

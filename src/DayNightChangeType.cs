@@ -1,0 +1,8 @@
+/// <summary>
+/// Switches the scene between day and night.
+/// </summary>
+public enum DayNightChangeType
+{
+    ChangeDay,
+    ChangeNight
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Whether an event may run once or any number of times.
+/// </summary>
+[Serializable]
+public enum ExecutionType
+{
+    RunOnlyOnce,
+    Infinite
+}
