@@ -109,7 +109,7 @@ public class Character : MonoBehaviour
     }
 
     // Has a character face towards or away from the player
-    public void SetFacingDirectionBasedOnPlayer(bool faceTowards)
+    public void SetFacingDirectionBasedOnPlayer(bool faceTowards = true)
     {
         Player player = Player.Instance;
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Linq;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// Builds the choice menu for a choice event, then applies the chosen choice's variable change or

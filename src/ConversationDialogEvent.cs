@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// When this event is processed this event will show dialog in the conversation UI.

@@ -1,4 +1,5 @@
 using System;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// When this event is processed the currently running conversation will be terminated.

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// When the event is processed the sprite of this NPC will be changed

@@ -1,3 +1,5 @@
+using GameScripts.EventManagers;
+
 public class ConversationSetExpressionEvent : BaseEvent{
 
     public string Character;

@@ -1,4 +1,5 @@
 using System;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// When this event is processed the Conversation UI will start.

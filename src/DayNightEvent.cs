@@ -1,3 +1,5 @@
+using GameScripts.EventManagers;
+
 public class DayNightEvent : BaseEvent{
     public DayNightChangeType DayNightChangeType;
 

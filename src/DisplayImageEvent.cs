@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameScripts.EventManagers;
 
 public class DisplayImageEvent : BaseEvent{
     public Sprite ImageToDisplay;

@@ -110,7 +110,7 @@ public class EventManager : Interactable
         // An event is marked done once if either the event or its page is set to run once per
         // game. The key includes the page name, so the same Id on another page is tracked
         // separately.
-        if (finishedEvent.ExecutionType == EventExecutionType.OncePerGame || currentEventPage.ExecutionType == EventExecutionType.OncePerGame)
+        if (finishedEvent.ExecutionType == ExecutionType.RunOnlyOnce || currentEventPage.ExecutionType == ExecutionType.RunOnlyOnce)
         {
             var eventKey = GetEventKey(finishedEvent.Id);
             if (!EventTracking.ContainsKey(eventKey))
@@ -156,7 +156,7 @@ public class EventManager : Interactable
 
         if (nextEvent != null)
         {
-            while ((nextEvent.ExecutionType == EventExecutionType.OncePerGame || currentEventPage.ExecutionType == EventExecutionType.OncePerGame) && EventTracking.ContainsKey(GetEventKey(nextEvent.Id)) || (!nextEvent.CanRun() || nextEvent.IgnoreEvent))
+            while ((nextEvent.ExecutionType == ExecutionType.RunOnlyOnce || currentEventPage.ExecutionType == ExecutionType.RunOnlyOnce) && EventTracking.ContainsKey(GetEventKey(nextEvent.Id)) || (!nextEvent.CanRun() || nextEvent.IgnoreEvent))
             {
                 nextEvent = currentEventPage.Events.SingleOrDefault(events => events.Id == nextEvent.Id + 1);
 

@@ -33,11 +33,11 @@ public class FloatAroundBehavior : MonoBehaviour
     {
         var player = Player.Instance;
 
-        if (player.FacingDirection == Enums.FacingDirection.Right)
+        if (player.FacingDirection == FacingDirection.Right)
         {
             spriteRenderer.flipX = false;
         }
-        else if (player.FacingDirection == Enums.FacingDirection.Left)
+        else if (player.FacingDirection == FacingDirection.Left)
         {
             spriteRenderer.flipX = true;
         }

@@ -13,13 +13,13 @@ public static class GameObjectExtensions
         gameObject.SetActive(state);
     }
 
-    public static GameObject FindExt(string path)
+    public static GameObject FindExt(this string path)
     {
         return Object.FindObjectsOfType<GameObject>(true)
             .SingleOrDefault(gameObj => gameObj.transform.GetPath() == path);
     }
 
-    public static T GetComponentOrParentComponent<T>(GameObject targetObject)
+    public static T GetComponentOrParentComponent<T>(this GameObject targetObject)
     {
         var targetComponent = targetObject.GetComponent<T>();
         if (targetComponent == null)

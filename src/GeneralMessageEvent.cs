@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// When this event is processed a general message will displayed to the user.

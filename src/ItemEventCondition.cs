@@ -28,7 +28,7 @@ public class ItemEventCondition : ScriptableObject
     {
         var satisfied = false;
 
-        if (ItemLocation == ItemLocationRequirement.HandHeld)
+        if (ItemLocation == ItemLocationRequirement.ItemHeldInHand)
         {
             var playerData = DataManager.Instance.PlayerData;
             if (playerData.IsHoldingItem(RequiredItem) &&

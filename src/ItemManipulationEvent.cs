@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// When this event is processed the designated item will be added or removed from the user's inventory.

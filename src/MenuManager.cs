@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// The menu relies on sibling components here: Start fetches SaveManager, InventoryManager,

@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameScripts.EventManagers;
 
 public class NarrationEvent : BaseEvent
 {

@@ -32,11 +32,11 @@ public class RunAwayBehavior : MonoBehaviour
     {
         var player = Player.Instance;
 
-        if (player.FacingDirection == Enums.FacingDirection.Right)
+        if (player.FacingDirection == FacingDirection.Right)
         {
             spriteRenderer.flipX = false;
         }
-        else if (player.FacingDirection == Enums.FacingDirection.Left)
+        else if (player.FacingDirection == FacingDirection.Left)
         {
             spriteRenderer.flipX = true;
         }
@@ -47,13 +47,13 @@ public class RunAwayBehavior : MonoBehaviour
         var player = Player.Instance;
         var retreatVector = Vector2.zero;
 
-        if (player.FacingDirection == Enums.FacingDirection.Right)
+        if (player.FacingDirection == FacingDirection.Right)
         {
             // Ground creatures get zero vertical speed; flying ones also rise by 0.5 to 1 per
             // second before the speed multiplier.
             retreatVector = new Vector2(Random.Range(0.2f, 1), isFlying ? Random.Range(0.5f, 1f) : 0f);
         }
-        else if (player.FacingDirection == Enums.FacingDirection.Left)
+        else if (player.FacingDirection == FacingDirection.Left)
         {
             // With min above max the range is still drawn between -1 and -0.2, so the retreat is
             // always leftward.

@@ -32,7 +32,7 @@ public class TimelineEvent : BaseEvent
     /// </summary>
     public override void ProcessEvent()
     {
-        if (Action == TimelineAction.Play)
+        if (Action == TimelineAction.Start)
         {
             StartTimeline();
         }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using GameScripts.EventManagers;
 
 /// <summary>
 /// Persistent singleton that runs map and scene changes: it plays a start animation, moves or

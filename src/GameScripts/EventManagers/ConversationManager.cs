@@ -1,9 +1,3 @@
-using GameScripts.Common;
-using GameScripts.Conversation;
-using GameScripts.DataRepositories;
-using GameScripts.InputManagement;
-using GameScripts.Portraits;
-using GameScripts.SystemEvents;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using GameScripts.DataRepositories;
 using UnityEngine;
 using UnityEngine.Rendering;
 

@@ -1,7 +1,3 @@
-using GameScripts.Common;
-using GameScripts.DataRepositories;
-using GameScripts.InputManagement;
-using GameScripts.SystemEvents;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -138,7 +134,7 @@ namespace GameScripts.EventManagers
             // puts it on the facing side.
             switch (currentEvent.DialogBubbleLocation)
             {
-                case DialogBubbleLocation.Default:
+                case DialogBubbleLocation.SystemDefault:
                 case DialogBubbleLocation.Behind:
                     if (character.FacingDirection == FacingDirection.Right && currentFlipState > 0 ||
                         character.FacingDirection == FacingDirection.Left && currentFlipState < 0)

@@ -1,6 +1,3 @@
-using GameScripts.Common;
-using GameScripts.InputManagement;
-using GameScripts.SystemEvents;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using GameScripts.Common;
-using GameScripts.InputManagement;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>The world facts the screen print adds to the texts: the hero, the sound and the camera.</summary>
+public static class World
+{
+    private static string F(float value) => value.ToString("0.00", CultureInfo.InvariantCulture);
+
+    public static void AddFacts(Dictionary<string, string> facts)
+    {
+        var player = Object.FindObjectOfType<Player>();
+        if (player != null)
+        {
+            var position = player.transform.position;
+            facts["hero"] = $"({F(position.x)}, {F(position.y)}) {player.CurrentState} facing {player.FacingDirection}";
+        }
+
+        var sound = SoundManager.Instance;
+        if (sound != null)
+        {
+            Source(facts, "music", sound.musicSource);
+            Source(facts, "ambience 1", sound.ambient1Source);
+            Source(facts, "ambience 2", sound.ambient2Source);
+            Source(facts, "ambience 3", sound.ambient3Source);
+        }
+    }
+
+    private static void Source(Dictionary<string, string> facts, string name, AudioSource source)
+    {
+        if (source != null && source.isPlaying) facts[name] = $"{source.clip.name} at {F(source.volume)}";
+    }
+}
