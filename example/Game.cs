@@ -6,6 +6,8 @@ public static class Game
     public static void Register()
     {
         Art.RegisterResources();
+        Villagers.RegisterResources();
+        WorldObjects.RegisterResources();
         Engine.RegisterScene("Title", TitleScenes.Title);
         Engine.RegisterScene("GalanorVillage", Village.Build);
         Engine.RegisterScene("EndDemoScene", TitleScenes.EndDemo);

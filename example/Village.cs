@@ -26,6 +26,7 @@ public static class Village
         Backgrounds();
         Managers(menu);
         Villagers.Build();
+        WorldObjects.Build();
     }
 
     private static GameObject Box(string name, Transform parent, Vector2 center, Vector2 size, bool ground = true)

@@ -24,6 +24,9 @@ public static class World
             Source(facts, "ambience 2", sound.ambient2Source);
             Source(facts, "ambience 3", sound.ambient3Source);
         }
+
+        Villagers.AddFacts(facts);
+        WorldObjects.AddFacts(facts);
     }
 
     private static void Source(Dictionary<string, string> facts, string name, AudioSource source)

@@ -34,5 +34,6 @@ public class DebugManager : MonoBehaviour
 
     public void ShowHideDebugScreen()
     {
+        debugCanvas.enabled = !debugCanvas.enabled;
     }
 }

@@ -58,6 +58,7 @@ public class OSCManager : MonoBehaviour
 
     public void ChangeCanvasLayer(int newLayer)
     {
+        oscCanvas.sortingOrder = newLayer;
     }
 
     public void HideAllControls()
@@ -71,8 +72,26 @@ public class OSCManager : MonoBehaviour
         oscCanvasGroup = GetComponentInChildren<CanvasGroup>();
     }
 
+    /// <summary>
+    /// Shows the event set (confirm, cancel) while events or menus run, else the movement set; a CG
+    /// event shows the confirm button alone.
+    /// </summary>
     public void RefreshControls(bool showEventControls)
     {
+        ShowEventControls = showEventControls;
+
+        oscCanvasGroup.alpha = CanvasAlpha;
+        oscCanvasGroup.interactable = true;
+        oscCanvasGroup.blocksRaycasts = true;
+
+        var showMovementControls = !showEventControls && !ShowingCGEvent;
+        DPad.SetActive(showMovementControls);
+        ButtonJump.SetActive(showMovementControls);
+        ButtonRun.SetActive(showMovementControls);
+        ButtonInteract.SetActive(showMovementControls);
+        ButtonMenu.SetActive(showMovementControls);
+        ButtonConfirm.SetActive(showEventControls || ShowingCGEvent);
+        ButtonCancel.SetActive(showEventControls && !ShowingCGEvent);
     }
 
     public void ToggleRun()

@@ -813,6 +813,8 @@ namespace UnityEngine
             }
             AfterUpdate?.Invoke();
 
+            // Scripts woken during Update start before LateUpdate, as the engine's delayed start does.
+            RunStarts();
             Broadcast("LateUpdate", true);
             AfterLateUpdate?.Invoke();
 
