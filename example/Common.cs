@@ -141,7 +141,9 @@ public static class Common
         Add<EventManager>(menu);
         var proxy = Add<TransitionProxy>(menu);
 
-        var canvas = Canvas("MenuCanvas", menu.transform, 0f);
+        // The menu's canvas starts shown with every screen inactive: the title's settings screen
+        // shows on it without a fade.
+        var canvas = Canvas("MenuCanvas", menu.transform);
 
         var inGameMenu = Panel("InGameMenu", canvas.transform, false);
         var itemsButton = Button(inGameMenu.transform, "Items", "Items", menuManager, nameof(MenuManager.DisplayItemsScreen));
@@ -150,6 +152,11 @@ public static class Common
         Button(inGameMenu.transform, "Settings", "Settings", menuManager, nameof(MenuManager.DisplaySettingsScreen));
         Button(inGameMenu.transform, "Help", "Help", menuManager, nameof(MenuManager.DisplayHelpScreen));
         Button(inGameMenu.transform, "Quit", "Quit", menuManager, nameof(MenuManager.DisplayQuitOptionsScreen));
+        foreach (Transform button in inGameMenu.transform)
+        {
+            Add<SelectableCallback>(button.gameObject, ("OnSelectCallback", new UnityEngine.Events.UnityEvent<BaseEventData>()))
+                .OnSelectCallback.AddPersistentListener(menuManager, nameof(MenuManager.PlayMenuSound1));
+        }
 
         var playTime = Panel("PlayTime", canvas.transform, false);
         Label(playTime.transform, "Timer", string.Empty);
@@ -232,13 +239,17 @@ public static class Common
     private static void SaveScreen(Transform canvas, SaveManager saveManager)
     {
         var saveLoad = Panel("SaveLoad", canvas, false);
+        var scrollRect = Add<ScrollRect>(saveLoad, ("horizontal", false), ("vertical", true));
+        var content = Panel("Slots", saveLoad.transform);
+        var scrollbar = Obj("Scrollbar", saveLoad.transform, typeof(RectTransform), typeof(Scrollbar));
         var frame = Panel("LoadImageFrame", canvas, false);
         var preview = Obj("Preview", frame.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
         var slots = new List<GameObject>();
         for (var slot = 1; slot <= 3; slot++)
         {
-            var button = Button(saveLoad.transform, "Slot" + slot, $"Slot {slot}: empty", saveManager, nameof(SaveManager.SelectSlot), slot);
+            var button = Button(content.transform, "Slot" + slot, $"Slot {slot}: empty", saveManager, nameof(SaveManager.SelectSlot), slot);
             Add<ButtonLoadImage>(button.gameObject, ("backgroundImage", preview));
+            Add<ScrollableItem>(button.gameObject, ("contentObject", content), ("scrollbarObject", scrollbar), ("scrollRectObject", scrollRect));
             slots.Add(button.gameObject);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using static Build;
 
 /// <summary>
@@ -91,4 +92,57 @@ public static class Events
 
         return villager;
     }
+
+    public static Conditions HasItem(Item item, int quantity, ItemLocationRequirement location = ItemLocationRequirement.ItemHeldInInventory) =>
+        Asset<Conditions>("Conditions", conditions => conditions.ItemConditions.Add(Asset<ItemEventCondition>("Condition", condition =>
+        {
+            condition.RequiredItem = item;
+            condition.RequiredQuantity = quantity;
+            condition.ItemLocation = location;
+        })));
+
+    public static Conditions PlayTime(PlayTimeComparisonOperation operation, string start, string end = "") =>
+        Asset<Conditions>("Conditions", conditions => conditions.PlayTimeConditions.Add(Asset<PlayTimeEventCondition>("Condition", condition =>
+        {
+            condition.ComparisonOperation = operation;
+            condition.StartTime = start;
+            condition.EndTime = end;
+        })));
+
+    /// <summary>An object (no character) with a trigger box the hero's hit boxes find and an EventManager.</summary>
+    public static GameObject Thing(string name, Vector3 position, EventCollection collection, GameObject emote = null)
+    {
+        var thing = Obj(name, null, position, typeof(BoxCollider2D));
+        thing.GetComponent<BoxCollider2D>().isTrigger = true;
+        var manager = Add<EventManager>(thing);
+        manager.EventCollection = collection;
+        manager.EmoteDisplay = emote;
+        return thing;
+    }
+
+    /// <summary>
+    /// A conversation portrait prefab (Prefabs/Portraits/name): an Image with PortraitProperties
+    /// whose Expressions, LeftArm and RightArm hold the named parts, the first of each shown.
+    /// </summary>
+    public static GameObject Portrait(string name, string[] expressions, string[] arms) =>
+        Engine.CreateAsset(() =>
+        {
+            var portrait = Obj(name, null, typeof(RectTransform), typeof(Image));
+            Transform Parts(string part, string[] names)
+            {
+                var parent = Obj(part, portrait.transform, typeof(RectTransform)).transform;
+                foreach (var child in names)
+                {
+                    Obj(child, parent, typeof(RectTransform), typeof(Image)).SetActive(child == names[0]);
+                }
+
+                return parent;
+            }
+
+            Add<PortraitProperties>(portrait,
+                ("Expressions", Parts("Expressions", expressions)),
+                ("LeftArm", Parts("LeftArm", arms)),
+                ("RightArm", Parts("RightArm", arms)));
+            return portrait;
+        });
 }

@@ -99,7 +99,10 @@ public class Session
         var facts = new Dictionary<string, string> { ["scene"] = SceneManager.GetActiveScene().name };
         foreach (var (path, text) in EventSystem.VisibleTexts())
         {
-            if (!string.IsNullOrEmpty(text)) facts["text " + path] = text.Replace("\n", " / ");
+            if (string.IsNullOrEmpty(text)) continue;
+            var key = "text " + path;
+            for (var copy = 2; facts.ContainsKey(key); copy++) key = $"text {path} #{copy}";
+            facts[key] = text.Replace("\n", " / ");
         }
 
         var selected = EventSystem.current?.currentSelectedGameObject;

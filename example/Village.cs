@@ -25,6 +25,7 @@ public static class Village
         CameraRig(camera, hero);
         Backgrounds();
         Managers(menu);
+        Chest();
         Villagers.Build();
         WorldObjects.Build();
     }
@@ -68,7 +69,8 @@ public static class Village
 
     private static void CameraRig(GameObject camera, GameObject hero)
     {
-        Add<CameraBoundaryUpdater>(camera, ("TilemapName", "Map"), ("GridName", string.Empty));
+        Add<CameraBoundaryUpdater>(camera, ("TilemapName", "Map"), ("GridName", string.Empty))
+            .CurrentParallaxBGs.Add(new ParallaxState { ParallaxObjectName = "Forest" });
         var vcam = Obj("CM vcam1", camera.transform, typeof(CinemachineVirtualCamera), typeof(CinemachineConfiner), typeof(CinemachineBasicMultiChannelPerlin));
         vcam.GetComponent<CinemachineVirtualCamera>().Follow = hero.transform;
         Add<CameraRoundPosition>(vcam);
@@ -97,6 +99,22 @@ public static class Village
         Background("Forest", parallax.transform);
         var clouds = Obj("Clouds", null, typeof(MeshRenderer));
         Add<QuadScroller>(clouds, ("SpeedX", 1f), ("SpeedY", 0f));
+    }
+
+    /// <summary>
+    /// A chest by the start that gives two apples and a sword once per game and starts chapter 1.
+    /// </summary>
+    private static void Chest()
+    {
+        var chest = Obj("Chest", null, new Vector3(-3, 0.5f, 0), typeof(SpriteRenderer), typeof(BoxCollider2D));
+        chest.GetComponent<SpriteRenderer>().sprite = Art.Sprite("Chest", 16, 16);
+        chest.GetComponent<BoxCollider2D>().isTrigger = true;
+        var manager = Add<EventManager>(chest);
+        manager.EmoteDisplay = Events.Emote("EmoteLook");
+        manager.EventCollection = Events.Collection("Chest", Events.Page("Open", ExecutionTrigger.Interaction, null, ExecutionType.RunOnlyOnce,
+            Events.E<ItemManipulationEvent>(e => { e.Item = Resources.Load<Item>("Items/Apple"); e.Quantity = 2; }),
+            Events.E<ItemManipulationEvent>(e => { e.Item = Resources.Load<Item>("Items/Sword"); e.Quantity = 1; }),
+            Events.E<VariableEvent>(e => { e.VariableDataStructure = "File"; e.VariableName = "CurrentChapter"; e.Operation = VariableOperation.Set; e.Value = 1; })));
     }
 
     private static void Managers(GameObject menu)

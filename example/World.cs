@@ -25,6 +25,15 @@ public static class World
             Source(facts, "ambience 3", sound.ambient3Source);
         }
 
+        var viewport = Object.FindObjectOfType<ViewportManager>();
+        if (viewport != null && viewport.EquippedItemImage.gameObject.activeInHierarchy) facts["held item"] = viewport.EquippedItemImage.sprite?.name;
+        var preview = GameObjectExtensions.FindExt("/Menu/MenuCanvas/LoadImageFrame/Preview");
+        if (preview != null && preview.activeInHierarchy && preview.GetComponent<UnityEngine.UI.Image>().sprite != null)
+        {
+            var sprite = preview.GetComponent<UnityEngine.UI.Image>().sprite;
+            facts["save preview"] = $"{sprite.rect.width}x{sprite.rect.height}";
+        }
+
         Villagers.AddFacts(facts);
         WorldObjects.AddFacts(facts);
     }

@@ -136,6 +136,11 @@ public class EventManager : Interactable
             if (parallelEventsRunning <= 0)
             {
                 parallelEventsRunning = 0;
+
+                // RunNextEvent marks a chain that reached its end with -1; the last parallel
+                // event to complete then ends it.
+                if (currentEventId == -1)
+                    AllEventsDone();
             }
         }
     }
@@ -369,6 +374,8 @@ public class EventManager : Interactable
                 // last parallel event to complete ends it.
                 if (parallelEventsRunning == 0 && nextEventToRun == null)
                     AllEventsDone();
+                else
+                    currentEventId = -1;
             }
         }
     }
@@ -398,7 +405,7 @@ public class EventManager : Interactable
         {
             // Every collection must have a page without conditions to fall back on, or this
             // throws.
-            var defaultEventPage = this.EventCollection.EventPages.FirstOrDefault(eventPages => !eventPages.Conditions.HasCondition());
+            var defaultEventPage = this.EventCollection.EventPages.FirstOrDefault(eventPages => !eventPages.HasCondition());
 
             if (defaultEventPage == null)
             {

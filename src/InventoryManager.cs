@@ -89,9 +89,9 @@ public class InventoryManager : MonoBehaviour
     private void DisplayItemOptionsScreen()
     {
         if (dataManager.PlayerData.IsHoldingItem(currentlySelectedItem))
-            holdOptionButton.GetComponentInChildren<Text>().text = "Put Away";
+            holdOptionButton.GetComponentInChildren<Text>(true).text = "Put Away";
         else
-            holdOptionButton.GetComponentInChildren<Text>().text = "Hold";
+            holdOptionButton.GetComponentInChildren<Text>(true).text = "Hold";
 
         itemOptionsScreen.SetActive(true);
     }

@@ -80,8 +80,11 @@ public class PlayTimeManager : MonoBehaviour
                 // This wait lasts until the movement list is empty rather than for a time.
                 if (FindObjectOfType<MovementManager>().EventsToRun.Count == 0)
                 {
-                    currentDelayEvent.CompleteEvent();
+                    // Cleared before CompleteEvent, so a delay that the chain starts from inside
+                    // it is not wiped.
+                    var finishedDelayEvent = currentDelayEvent;
                     currentDelayEvent = null;
+                    finishedDelayEvent.CompleteEvent();
                 }
             }
             else
@@ -93,8 +96,9 @@ public class PlayTimeManager : MonoBehaviour
                 if (currentDelayTime >= TimeSpan.Parse(currentDelayEvent.DelayTime).TotalSeconds)
                 {
                     currentDelayTime = 0;
-                    currentDelayEvent.CompleteEvent();
+                    var finishedDelayEvent = currentDelayEvent;
                     currentDelayEvent = null;
+                    finishedDelayEvent.CompleteEvent();
                 }
             }
         }

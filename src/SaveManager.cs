@@ -110,7 +110,7 @@ public class SaveManager : MonoBehaviour
         for (var slotIndex = 0; slotIndex <= slotButtons.Count - 1; slotIndex++)
         {
             var slotButton = slotButtons[slotIndex];
-            var slotText = slotButton.GetComponentInChildren<Text>();
+            var slotText = slotButton.GetComponentInChildren<Text>(true);
             var slotImage = slotButton.GetComponent<ButtonLoadImage>();
 
             // SingleOrDefault throws if two saves share a slot number.

@@ -932,34 +932,45 @@ namespace UnityEngine
         /// </summary>
         internal static void RefreshActive(GameObject gameObject)
         {
-            var parent = gameObject.transform.parentValue;
-            var shouldBeActive = gameObject.activeSelfValue && !gameObject.isAsset && !gameObject.destroyed &&
-                                 (parent == null || parent.gameObject.activeInHierarchyValue);
             if (Building)
             {
-                gameObject.activeInHierarchyValue = false;
+                SetActiveFlags(gameObject, new List<(GameObject, bool)>());
                 return;
             }
 
-            var wasActive = gameObject.activeInHierarchyValue;
-            if (wasActive != shouldBeActive)
+            // The whole subtree takes its new state first, then the messages go out, parents first,
+            // so a script waking up finds its children active.
+            var changed = new List<(GameObject gameObject, bool active)>();
+            SetActiveFlags(gameObject, changed);
+            foreach (var (target, active) in changed)
             {
-                gameObject.activeInHierarchyValue = shouldBeActive;
-                if (shouldBeActive)
+                if (active)
                 {
-                    foreach (var component in gameObject.components.ToArray()) Activate(component);
+                    foreach (var component in target.components.ToArray()) Activate(component);
                 }
                 else
                 {
-                    foreach (var component in gameObject.components.ToArray())
+                    foreach (var component in target.components.ToArray())
                     {
-                        if (component is Behaviour behaviour && behaviour.awoken && behaviour.enabledValue) SendMessage(behaviour, "OnDisable");
+                        if (component is Behaviour behaviour && behaviour.awoken && behaviour.enabledValue && !behaviour.destroyed) SendMessage(behaviour, "OnDisable");
                     }
-                    foreach (var coroutine in Coroutines.Where(c => c.owner != null && c.owner.gameObjectValue == gameObject)) coroutine.finished = true;
+                    foreach (var coroutine in Coroutines.Where(c => c.owner != null && c.owner.gameObjectValue == target)) coroutine.finished = true;
                 }
             }
+        }
 
-            foreach (var child in gameObject.transform.children.ToArray()) RefreshActive(child.gameObject);
+        private static void SetActiveFlags(GameObject gameObject, List<(GameObject, bool)> changed)
+        {
+            var parent = gameObject.transform.parentValue;
+            var shouldBeActive = !Building && gameObject.activeSelfValue && !gameObject.isAsset && !gameObject.destroyed &&
+                                 (parent == null || parent.gameObject.activeInHierarchyValue);
+            if (gameObject.activeInHierarchyValue != shouldBeActive)
+            {
+                gameObject.activeInHierarchyValue = shouldBeActive;
+                changed.Add((gameObject, shouldBeActive));
+            }
+
+            foreach (var child in gameObject.transform.children.ToArray()) SetActiveFlags(child.gameObject, changed);
         }
 
         internal static void Activate(Component component)
