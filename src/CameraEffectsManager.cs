@@ -70,13 +70,14 @@ public class CameraEffectsManager : MonoBehaviour
                 shakeEffector.m_FrequencyGain = 0;
                 gameCamera.enabled = currentCameraState;
 
-                // Parallel events have already completed, so only blocking ones complete here.
-                if (!currentShakeEvent.RunInParallel)
-                {
-                    currentShakeEvent.CompleteEvent();
-                }
-
+                var finishedShakeEvent = currentShakeEvent;
                 currentShakeEvent = null;
+
+                // Parallel events have already completed, so only blocking ones complete here.
+                if (!finishedShakeEvent.RunInParallel)
+                {
+                    finishedShakeEvent.CompleteEvent();
+                }
             }
         }
     }

@@ -183,8 +183,7 @@ public class SoundManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades over about one second at rate 1. The volume argument is unused; the target is always
-    /// volumeSetting.
+    /// Fades over about one second at rate 1, up to the volume asked for, capped at volumeSetting.
     /// </summary>
     private IEnumerator FadeSoundIn(AudioSource source, float volume, System.Action callbackAction = null)
     {
@@ -194,14 +193,14 @@ public class SoundManager : MonoBehaviour
         while (progress <= 1)
         {
             // Example: at 60 fps progress rises by about 0.0167 per frame, so about 61 frames.
-            source.volume = Mathf.Lerp(0f, volumeSetting, progress);
+            source.volume = Mathf.Lerp(0f, Mathf.Min(volume, volumeSetting), progress);
 
             progress += rate * Time.deltaTime;
             yield return null;
         }
 
         // Set exactly at the end because progress passes 1 before the loop stops.
-        source.volume = volumeSetting;
+        source.volume = Mathf.Min(volume, volumeSetting);
 
         callbackAction?.Invoke();
     }
