@@ -91,13 +91,14 @@ public static class Common
         return main;
     }
 
-    public static void EventSystem(float delay = 0.25f)
+    public static EventSystem EventSystem(float delay = 0.25f)
     {
         var eventSystem = Obj("EventSystem", null, typeof(EventSystem), typeof(InputSystemUIInputModule));
         Add<InputDelay>(eventSystem,
             ("EventSystem", eventSystem.GetComponent<EventSystem>()),
             ("InputModule", eventSystem.GetComponent<InputSystemUIInputModule>()),
             ("Delay", delay));
+        return eventSystem.GetComponent<EventSystem>();
     }
 
     public static void DayNight()
@@ -297,16 +298,5 @@ public static class Common
         Set(settingsManager, "defaultSelectedVolume", volumes[10].gameObject);
         Set(settingsManager, "defaultTextSpeed", speeds[1].gameObject);
         Set(settingsManager, "settingsScreen", settings);
-    }
-
-    /// <summary>What every scene with a menu has besides its own content.</summary>
-    public static GameObject SceneBasics()
-    {
-        var camera = Cameras();
-        EventSystem();
-        DayNight();
-        OnScreenControls();
-        Menu();
-        return camera;
     }
 }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using static Build;
 using static Common;
 
@@ -9,22 +9,26 @@ public static class TitleScenes
     public static void Title()
     {
         KeptManagers();
-        SceneBasics();
+        Cameras();
+        var eventSystem = EventSystem();
+        DayNight();
+        OnScreenControls();
+        var menu = Menu();
 
         var canvas = Canvas("TitleCanvas", null);
         var proxy = Add<TransitionProxy>(canvas);
         Label(canvas.transform, "Heading", "Title screen");
         var buttons = Panel("Buttons", canvas.transform);
-        var menuObject = FindBuilt("Menu");
+        var helpManager = menu.GetComponent<GameScripts.EventManagers.HelpManager>();
         var newGame = Button(buttons.transform, "NewGame", "New Game", proxy, nameof(TransitionProxy.StartGame));
         Add<DisableButtonOnClick>(newGame.gameObject);
-        Button(buttons.transform, "Load", "Load", menuObject.GetComponent<MenuManager>(), nameof(MenuManager.DisplayLoadScreen));
-        Button(buttons.transform, "Settings", "Settings", menuObject.GetComponent<SettingsManager>(), nameof(SettingsManager.DisplaySettingsScreen), true);
-        Button(buttons.transform, "Help", "Help", menuObject.GetComponent<GameScripts.EventManagers.HelpManager>(), nameof(GameScripts.EventManagers.HelpManager.DisplayHelpScreen));
-        Button(buttons.transform, "Credits", "Credits", menuObject.GetComponent<GameScripts.EventManagers.HelpManager>(), nameof(GameScripts.EventManagers.HelpManager.DisplayCreditsScreen));
+        Button(buttons.transform, "Load", "Load", menu.GetComponent<MenuManager>(), nameof(MenuManager.DisplayLoadScreen));
+        Button(buttons.transform, "Settings", "Settings", menu.GetComponent<SettingsManager>(), nameof(SettingsManager.DisplaySettingsScreen), true);
+        Button(buttons.transform, "Help", "Help", helpManager, nameof(helpManager.DisplayHelpScreen));
+        Button(buttons.transform, "Credits", "Credits", helpManager, nameof(helpManager.DisplayCreditsScreen));
         Button(buttons.transform, "Disclaimer", "Disclaimer", proxy, nameof(TransitionProxy.ShowDisclaimer));
         Button(buttons.transform, "Quit", "Quit", proxy, nameof(TransitionProxy.QuitGame));
-        FindBuilt("EventSystem").GetComponent<EventSystem>().firstSelectedGameObject = newGame.gameObject;
+        eventSystem.firstSelectedGameObject = newGame.gameObject;
 
         var titleManager = Obj("TitleScreenManager");
         var apple = Obj("MartasApple", titleManager.transform, typeof(SpriteRenderer));
@@ -33,38 +37,26 @@ public static class TitleScenes
         Add<TitleScreenManager>(titleManager, ("MartasApple", apple));
     }
 
-    public static void Disclaimer()
-    {
-        Cameras();
-        EventSystem();
-        var canvas = Canvas("DisclaimerCanvas", null);
-        var proxy = Add<TransitionProxy>(canvas);
-        Label(canvas.transform, "Text", "This is a fan-made demo. Characters and places are fictional.");
-        var back = Button(canvas.transform, "Back", "Back to title", proxy, nameof(TransitionProxy.ReturnToTitle));
-        FindBuilt("EventSystem").GetComponent<EventSystem>().firstSelectedGameObject = back.gameObject;
-    }
+    public static void Disclaimer() =>
+        Notice("DisclaimerCanvas", "This is a fan-made demo. Characters and places are fictional.", "Back", "Back to title");
 
     public static void EndDemo()
     {
-        Cameras();
-        EventSystem();
-        var canvas = Canvas("EndDemoCanvas", null);
-        var proxy = Add<TransitionProxy>(canvas);
-        Label(canvas.transform, "Text", "Thank you for playing the demo.");
-        var back = Button(canvas.transform, "ReturnToTitle", "Return to title", proxy, nameof(TransitionProxy.ReturnToTitle));
-        FindBuilt("EventSystem").GetComponent<EventSystem>().firstSelectedGameObject = back.gameObject;
+        var back = Notice("EndDemoCanvas", "Thank you for playing the demo.", "ReturnToTitle", "Return to title");
         Add<EndDemoAutoRun>(Obj("EndDemoAutoRun"), ("ReturnToTitleButton", back.gameObject));
         Hero.Build(new Vector3(0, 0, 0));
     }
 
-    /// <summary>Objects of the scene being built are not active yet, so they are found by walking the roots.</summary>
-    public static GameObject FindBuilt(string name)
+    /// <summary>A camera, an event system and a text with a button back to the title.</summary>
+    private static Button Notice(string canvasName, string text, string buttonName, string buttonText)
     {
-        foreach (var gameObject in Object.FindObjectsOfType<GameObject>(true))
-        {
-            if (gameObject.name == name && gameObject.transform.parent == null) return gameObject;
-        }
-
-        return null;
+        Cameras();
+        var eventSystem = EventSystem();
+        var canvas = Canvas(canvasName, null);
+        var proxy = Add<TransitionProxy>(canvas);
+        Label(canvas.transform, "Text", text);
+        var back = Button(canvas.transform, buttonName, buttonText, proxy, nameof(TransitionProxy.ReturnToTitle));
+        eventSystem.firstSelectedGameObject = back.gameObject;
+        return back;
     }
 }

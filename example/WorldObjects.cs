@@ -335,8 +335,11 @@ public static class WorldObjects
                 "Dog" => $"{Get<SampleAction>(gameObject.GetComponent<SampleBehavior>(), "sampleLastAction")}, layer {Layer(gameObject.GetComponent<Animator>())}",
                 "Flowers" => string.Join(" ", gameObject.transform.Cast<Transform>().Where(flower => flower.gameObject.activeSelf).Select(flower => flower.name)),
                 _ when key.StartsWith("tilemap ") => F(gameObject.GetComponent<Tilemap>().color.a),
+                // A moving character is told only while it is near the camera.
+                _ when camera == null || Mathf.Abs(gameObject.transform.position.x - camera.transform.position.x) > 20f => null,
                 _ => At(gameObject.transform.position),
             };
+            if (fact == null) continue;
             facts[key.StartsWith("tilemap ") ? key : key.ToLowerInvariant()] = fact;
         }
 

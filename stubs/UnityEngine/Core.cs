@@ -109,7 +109,7 @@ namespace UnityEngine
         {
             this.name = name;
             isAsset = Engine.CreatingAssets;
-            sceneValue = isAsset ? default : Engine.ActiveSceneForNewObjects;
+            sceneValue = isAsset ? default : Engine.ActiveScene;
             var transformType = componentTypes.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform);
             transformValue = (Transform)Activator.CreateInstance(transformType, true);
             transformValue.gameObjectValue = this;
@@ -715,7 +715,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly Scene DontDestroyOnLoadScene = new Scene("DontDestroyOnLoad", -1);
         internal static Scene ActiveScene;
-        internal static Scene ActiveSceneForNewObjects => ActiveScene;
 
         /// <summary>True while a scene is being built: components wait for the whole scene before Awake.</summary>
         public static bool Building { get; private set; }
@@ -1092,7 +1091,6 @@ namespace UnityEngine
 
             var sourceObject = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
-            var wasBuilding = Building;
             var clone = CloneTree(sourceObject, map);
             clone.name = sourceObject.name + "(Clone)";
             Remap(sourceObject, map);
