@@ -24,8 +24,6 @@ namespace UnityEngine
         public int defaultInt { get; set; }
         public bool defaultBool { get; set; }
 
-        public AnimatorControllerParameter() { }
-
         public AnimatorControllerParameter(string name, AnimatorControllerParameterType type)
         {
             this.name = name;
@@ -40,8 +38,6 @@ namespace UnityEngine
         public string functionName { get; set; }
         public string stringParameter { get; set; }
 
-        public AnimationClipEvent() { }
-
         public AnimationClipEvent(float time, string functionName, string stringParameter = null)
         {
             this.time = time;
@@ -55,8 +51,6 @@ namespace UnityEngine
         public float length { get; set; }
         public bool isLooping { get; set; }
         public List<AnimationClipEvent> events = new List<AnimationClipEvent>();
-
-        public AnimationClip() { }
 
         public AnimationClip(string name, float length, bool loop = false)
         {
@@ -83,9 +77,6 @@ namespace UnityEngine
         /// <summary>The state an Animator starts in and Rebind returns to; the first clip when null.</summary>
         public string defaultState;
 
-        public AnimationClip[] animationClips => clips.ToArray();
-
-        public RuntimeAnimatorController() { }
         public RuntimeAnimatorController(string name) { this.name = name; }
 
         public AnimationClip FindClip(string clipName) => clips.FirstOrDefault(c => c.name == clipName);
@@ -94,12 +85,6 @@ namespace UnityEngine
         {
             var clip = new AnimationClip(clipName, length, loop);
             foreach (var (time, function) in events) clip.AddEvent(time, function);
-            clips.Add(clip);
-            return this;
-        }
-
-        public RuntimeAnimatorController AddClip(AnimationClip clip)
-        {
             clips.Add(clip);
             return this;
         }
@@ -153,20 +138,6 @@ namespace UnityEngine
 
         /// <summary>Host info: the name of the clip playing (or held at its end), else null.</summary>
         public string CurrentClip { get { EnsureInitialized(); return current?.name; } }
-
-        /// <summary>Host info: time in the current clip divided by its length.</summary>
-        public float NormalizedTime
-        {
-            get
-            {
-                EnsureInitialized();
-                if (current == null) return 0f;
-                return current.length > 0f ? clipTime / current.length : 1f;
-            }
-        }
-
-        /// <summary>Host info: whether the current clip still advances (a non-looping clip stops at its end).</summary>
-        public bool IsClipPlaying { get { EnsureInitialized(); return current != null && playing; } }
 
         public AnimatorControllerParameter[] parameters =>
             runtimeAnimatorController == null ? Array.Empty<AnimatorControllerParameter>() : runtimeAnimatorController.parameters.ToArray();

@@ -15,9 +15,6 @@ namespace UnityEngine
             this.name = name;
             this.length = length;
         }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip(name, frequency > 0 ? (float)lengthSamples / frequency : 0f);
     }
 
     public class AudioSource : Behaviour
@@ -30,9 +27,6 @@ namespace UnityEngine
         [NonSerialized] private float playedTime;
 
         public bool isPlaying => playing && clip != null;
-
-        /// <summary>Seconds played of the current clip.</summary>
-        public float time => playedTime;
 
         public void Play()
         {

@@ -14,17 +14,13 @@ namespace UnityEngine
         private Rect? pixelRectValue;
         private float? aspectValue;
 
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
-        public Color backgroundColor { get; set; } = Color.black;
         public RenderTexture targetTexture { get; set; }
 
         /// <summary>The first enabled camera, active in the hierarchy, tagged "MainCamera".</summary>
         public static Camera main =>
             FindObjectsOfType<Camera>().FirstOrDefault(camera => camera.enabled && camera.CompareTag("MainCamera"));
-
-        public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(camera => camera.enabled).ToArray();
 
         /// <summary>The part of the screen (or target texture) drawn into; the whole of it by default.</summary>
         public Rect pixelRect
@@ -33,10 +29,7 @@ namespace UnityEngine
             set => pixelRectValue = value;
         }
 
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
-
-        /// <summary>Width over height of the pixel rect unless set; ResetAspect goes back to that.</summary>
+        /// <summary>Width over height of the pixel rect unless set.</summary>
         public float aspect
         {
             get
@@ -47,8 +40,6 @@ namespace UnityEngine
             }
             set => aspectValue = value;
         }
-
-        public void ResetAspect() => aspectValue = null;
 
         private int TargetWidth => targetTexture != null ? targetTexture.width : Screen.width;
         private int TargetHeight => targetTexture != null ? targetTexture.height : Screen.height;
@@ -65,16 +56,6 @@ namespace UnityEngine
             var x = (position.x - origin.x) / (2f * halfWidth) * Screen.width + Screen.width * 0.5f;
             var y = (position.y - origin.y) / (2f * halfHeight) * Screen.height + Screen.height * 0.5f;
             return new Vector3(x, y, position.z - origin.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            var halfHeight = orthographicSize;
-            var halfWidth = orthographicSize * Screen.width / Screen.height;
-            var origin = transform.position;
-            var x = (position.x - Screen.width * 0.5f) / Screen.width * (2f * halfWidth) + origin.x;
-            var y = (position.y - Screen.height * 0.5f) / Screen.height * (2f * halfHeight) + origin.y;
-            return new Vector3(x, y, position.z + origin.z);
         }
 
         /// <summary>Renders this camera now: OnPreCull, OnPreRender, OnPostRender reach its object's scripts.</summary>
@@ -126,47 +107,23 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
         RGB565 = 7,
         R16 = 9,
         DXT1 = 10,
-        DXT5 = 12,
-        RGBA4444 = 13,
-        BGRA32 = 14,
     }
-
-    public enum FilterMode { Point, Bilinear, Trilinear }
-
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     /// <summary>A render target. Nothing is drawn into it: reading it back gives blank pixels.</summary>
     public class RenderTexture : Texture
     {
         public static RenderTexture active { get; set; }
-
-        public int depth { get; set; }
-
-        public RenderTexture(int width, int height, int depth = 24)
-        {
-            this.width = width;
-            this.height = height;
-            this.depth = depth;
-        }
-
-        public bool Create() => true;
-        public void Release() { }
     }
 
     /// <summary>Pixels in rows from the bottom up, as the engine keeps them.</summary>
@@ -177,7 +134,6 @@ namespace UnityEngine
         private int heightValue;
 
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; } = 1;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
@@ -202,31 +158,10 @@ namespace UnityEngine
             for (var i = 0; i < pixels.Length; i++) pixels[i] = blank;
         }
 
-        public bool Reinitialize(int width, int height)
-        {
-            Resize(width, height);
-            return true;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, widthValue - 1);
-            y = Mathf.Clamp(y, 0, heightValue - 1);
-            return pixels[y * widthValue + x];
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= widthValue || y >= heightValue) return;
             pixels[y * widthValue + x] = Normalize(color);
-        }
-
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != pixels.Length) throw new ArgumentException("SetPixels: the array does not match the texture's size.");
-            for (var i = 0; i < pixels.Length; i++) pixels[i] = Normalize(colors[i]);
         }
 
         private Color Normalize(Color color) => HasAlpha ? color : new Color(color.r, color.g, color.b, 1f);
@@ -253,7 +188,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
         /// <summary>A real PNG: 8-bit RGB (formats without alpha) or RGBA, rows from the top.</summary>
         public byte[] EncodeToPNG() => Png.Encode(widthValue, heightValue, pixels, HasAlpha);

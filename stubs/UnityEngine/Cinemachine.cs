@@ -3,7 +3,6 @@
 // shape and shaken by its perlin gains, then hands the state to its extensions and raises
 // CinemachineCore.CameraUpdatedEvent. Plain and deterministic.
 using System;
-using System.Linq;
 using UnityEngine;
 
 namespace Cinemachine
@@ -23,7 +22,7 @@ namespace Cinemachine
 
     public static class CinemachineCore
     {
-        public enum Stage { Body, Aim, Noise, Finalize }
+        public enum Stage { Body }
 
         /// <summary>Raised each frame after the virtual camera has placed the main camera.</summary>
         public static CinemachineBrain.BrainEvent CameraUpdatedEvent = new CinemachineBrain.BrainEvent();
@@ -68,20 +67,9 @@ namespace Cinemachine
     {
         [Serializable]
         public class BrainEvent : UnityEngine.Events.UnityEvent<CinemachineBrain> { }
-
-        public Camera OutputCamera => GetComponent<Camera>();
-
-        public ICinemachineCamera ActiveVirtualCamera =>
-            FindObjectsOfType<CinemachineVirtualCameraBase>().Where(v => v.enabled).OrderByDescending(v => v.Priority).FirstOrDefault();
     }
 
-    public interface ICinemachineCamera
-    {
-        string Name { get; }
-        Transform Follow { get; set; }
-    }
-
-    public abstract class CinemachineVirtualCameraBase : MonoBehaviour, ICinemachineCamera
+    public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
         public int m_Priority = 10;
 
@@ -91,8 +79,6 @@ namespace Cinemachine
         // Where the camera rests without a Follow target, before shake and corrections.
         private Vector3? restPosition;
         private Vector3 lastOutput;
-
-        public string Name => name;
 
         public int Priority
         {
@@ -157,21 +143,11 @@ namespace Cinemachine
 
         /// <summary>The pipeline component of that type: a component on the virtual camera's object.</summary>
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => GetComponent<T>();
-
-        /// <summary>Adds (or returns the existing) pipeline component on the virtual camera's object.</summary>
-        public T AddCinemachineComponent<T>() where T : CinemachineComponentBase
-        {
-            var existing = GetComponent<T>();
-            return existing != null ? existing : gameObject.AddComponent<T>();
-        }
     }
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase { }
 
-    public abstract class CinemachineComponentBase : MonoBehaviour
-    {
-        public CinemachineVirtualCameraBase VirtualCamera => GetComponent<CinemachineVirtualCameraBase>();
-    }
+    public abstract class CinemachineComponentBase : MonoBehaviour { }
 
     /// <summary>
     /// The shake: a deterministic wobble of m_AmplitudeGain world units at a rate set by
@@ -198,8 +174,6 @@ namespace Cinemachine
     /// <summary>Sits on the virtual camera's object; called for each pipeline stage it takes part in.</summary>
     public abstract class CinemachineExtension : MonoBehaviour
     {
-        public CinemachineVirtualCameraBase VirtualCamera => GetComponent<CinemachineVirtualCameraBase>();
-
         protected abstract void PostPipelineStageCallback(CinemachineVirtualCameraBase vcam,
             CinemachineCore.Stage stage, ref CameraState state, float deltaTime);
 

@@ -33,8 +33,6 @@ namespace UnityEngine
             set => objectName = value;
         }
 
-        public int GetInstanceID() => instanceId;
-
         public static bool operator ==(Object a, Object b)
         {
             var aNull = ReferenceEquals(a, null) || a.destroyed;
@@ -51,12 +49,8 @@ namespace UnityEngine
         public override int GetHashCode() => instanceId;
         public override string ToString() => $"{name} ({GetType().FullName})";
 
-        public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, null);
-        public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, null, parent);
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, null, parent);
 
         public static void Destroy(Object obj) => Engine.Destroy(obj, false);
         public static void DestroyImmediate(Object obj) => Engine.Destroy(obj, true);
@@ -101,8 +95,6 @@ namespace UnityEngine
         internal Scene sceneValue;
         private Transform transformValue;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, Array.Empty<Type>()) { }
 
         public GameObject(string name, params Type[] componentTypes)
@@ -128,7 +120,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => activeInHierarchyValue && !destroyed;
-        public Scene scene => sceneValue;
 
         public bool CompareTag(string tagName) => tag == tagName;
 
@@ -168,7 +159,7 @@ namespace UnityEngine
             Engine.Register(component);
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                foreach (var required in new[] { require.m_Type0, require.m_Type1 })
                 {
                     if (required != null && GetComponent(required) == null) AddComponent(required);
                 }
@@ -206,19 +197,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default;
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var result = new List<T>();
-            CollectInChildren(this, includeInactive, result);
-            return result.ToArray();
-        }
-
-        private static void CollectInChildren<T>(GameObject gameObject, bool includeInactive, List<T> result)
-        {
-            if (gameObject.activeInHierarchy || includeInactive) result.AddRange(gameObject.GetComponents<T>());
-            foreach (var child in gameObject.transform.children.ToArray()) CollectInChildren(child.gameObject, includeInactive, result);
         }
 
         public T GetComponentInParent<T>()
@@ -284,13 +262,10 @@ namespace UnityEngine
 
         public bool CompareTag(string tagName) => gameObject.CompareTag(tagName);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -331,18 +306,6 @@ namespace UnityEngine
         {
             if (coroutine != null) coroutine.finished = true;
         }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var coroutine in Engine.Coroutines.Where(c => c.owner == this && c.Holds(routine))) coroutine.finished = true;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var coroutine in Engine.Coroutines.Where(c => c.owner == this)) coroutine.finished = true;
-        }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -370,8 +333,6 @@ namespace UnityEngine
             this.owner = owner;
             routines.Push(routine);
         }
-
-        internal bool Holds(IEnumerator routine) => routines.Contains(routine);
 
         internal bool ReadyInUpdate =>
             !finished && !waitingForEndOfFrame && Engine.FrameCount >= resumeFrame && Time.time >= resumeTime - 1E-05f &&
@@ -449,12 +410,6 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Quaternion rotation
-        {
-            get => localRotation;
-            set => localRotation = value;
-        }
-
         public Vector3 position
         {
             get => parentValue == null ? localPosition : parentValue.position + localPosition;
@@ -506,15 +461,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
 
         public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentValue == null) return;
-            parentValue.children.Remove(this);
-            parentValue.children.Insert(Math.Min(index, parentValue.children.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void DetachChildren()
         {
@@ -583,10 +529,7 @@ namespace UnityEngine
     {
         public static float deltaTime => Engine.FrameDelta;
         public static float fixedDeltaTime => Engine.FrameDelta;
-        public static float unscaledDeltaTime => Engine.FrameDelta;
         public static float time { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount => Engine.FrameCount;
     }
 
     public static class Screen
@@ -601,7 +544,6 @@ namespace UnityEngine
         /// A folder the host sets; it starts as a folder under the system's temporary path.
         /// </summary>
         public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-stand-in");
-        public static bool isPlaying => true;
 
         public static void Quit()
         {
@@ -619,7 +561,6 @@ namespace UnityEngine
         public static readonly List<string> Messages = new List<string>();
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        public static void Log(object message) => Messages.Add(message?.ToString());
         public static void LogWarning(object message) => Messages.Add("warning: " + message);
         public static void LogError(object message) => Messages.Add("error: " + message);
 
@@ -635,7 +576,6 @@ namespace UnityEngine
         internal static System.Random generator = new System.Random(0);
 
         public static void InitState(int seed) => generator = new System.Random(seed);
-        public static float value => (float)generator.NextDouble();
         public static float Range(float min, float max) => min + (max - min) * (float)generator.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
     }
@@ -667,10 +607,8 @@ namespace UnityEngine
     {
         public Type m_Type0;
         public Type m_Type1;
-        public Type m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -678,13 +616,11 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class TextArea : Attribute
     {
-        public TextArea() { }
         public TextArea(int minLines, int maxLines) { }
     }
 
@@ -1198,7 +1134,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -1212,8 +1148,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name => sceneName;
-        public int buildIndex => handle;
-        public bool IsValid() => sceneName != null;
 
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle && a.sceneName == b.sceneName;
         public static bool operator !=(Scene a, Scene b) => !(a == b);

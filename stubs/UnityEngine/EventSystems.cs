@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    public enum MoveDirection { Left, Up, Right, Down, None }
+    public enum MoveDirection { Left, Up, Right, Down }
 
     public interface IEventSystemHandler { }
 
@@ -22,24 +22,9 @@ namespace UnityEngine.EventSystems
         void OnDeselect(BaseEventData eventData);
     }
 
-    public abstract class AbstractEventData
+    public class BaseEventData
     {
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public void Reset() => used = false;
-    }
-
-    public class BaseEventData : AbstractEventData
-    {
-        private readonly EventSystem eventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-
-        public GameObject selectedObject
-        {
-            get => eventSystem?.currentSelectedGameObject;
-            set => eventSystem?.SetSelectedGameObject(value);
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public abstract class UIBehaviour : MonoBehaviour
@@ -96,8 +81,6 @@ namespace UnityEngine.EventSystems
         {
             if (firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject);
         }
-
-        public bool alreadySelecting => selectionGuard;
 
         protected virtual void OnEnable()
         {

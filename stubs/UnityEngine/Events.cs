@@ -39,15 +39,6 @@ namespace UnityEngine.Events
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
-        public int GetPersistentEventCount() => persistentCalls.Count;
-
-        public Object GetPersistentTarget(int index) => persistentCalls[index].target;
-
-        public string GetPersistentMethodName(int index) => persistentCalls[index].methodName;
-
-        /// <summary>Runtime listeners only, as in the engine.</summary>
-        public abstract void RemoveAllListeners();
-
         private static MethodInfo FindMethod(Object target, string methodName, object argument, bool withEventArgument, Type eventArgumentType = null)
         {
             var methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == methodName).ToArray();
@@ -118,10 +109,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-
-        public override void RemoveAllListeners() => listeners.Clear();
-
         public void Invoke()
         {
             InvokePersistent(false, null, null);
@@ -135,10 +122,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-
-        public override void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke(T0 arg0)
         {

@@ -12,15 +12,13 @@ namespace UnityEngine.InputSystem
         None = 0,
         Space,
         Enter,
-        Tab,
-        Backspace,
         Escape,
         LeftArrow,
         RightArrow,
         UpArrow,
         DownArrow,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
+        M, X, Z,
+        F1
     }
 
     public enum InputActionType
@@ -45,18 +43,13 @@ namespace UnityEngine.InputSystem
 
     public sealed class KeyControl
     {
-        private readonly Key key;
-
-        internal KeyControl(Key key) { this.key = key; }
+        internal KeyControl(Key key) { }
 
         internal bool down;
         internal int pressedFrame = -1;
-        internal int releasedFrame = -1;
 
-        public Key keyCode => key;
         public bool isPressed => down;
         public bool wasPressedThisFrame => pressedFrame == Engine.FrameCount;
-        public bool wasReleasedThisFrame => releasedFrame == Engine.FrameCount;
     }
 
     /// <summary>
@@ -79,27 +72,11 @@ namespace UnityEngine.InputSystem
 
         public KeyControl this[Key key] => keys[key];
 
-        public KeyControl spaceKey => keys[Key.Space];
-        public KeyControl enterKey => keys[Key.Enter];
-        public KeyControl escapeKey => keys[Key.Escape];
-        public KeyControl upArrowKey => keys[Key.UpArrow];
-        public KeyControl downArrowKey => keys[Key.DownArrow];
-        public KeyControl leftArrowKey => keys[Key.LeftArrow];
-        public KeyControl rightArrowKey => keys[Key.RightArrow];
-
         /// <summary>Host side: the key goes down at the start of the next frame.</summary>
         public void Press(Key key) => queue.Add((key, true));
 
         /// <summary>Host side: the key goes up at the start of the next frame.</summary>
         public void Release(Key key) => queue.Add((key, false));
-
-        /// <summary>Host side: releases every key that is down (or queued down) at the next frame.</summary>
-        public void ReleaseAll()
-        {
-            var down = keys.Values.Where(k => k.down).Select(k => k.keyCode)
-                .Concat(queue.Where(e => e.down).Select(e => e.key)).Distinct().ToArray();
-            foreach (var key in down) Release(key);
-        }
 
         /// <summary>Parses a key name the way binding paths and the host name them ("upArrow", "Z", "enter").</summary>
         public static bool TryParseKey(string name, out Key key)
@@ -129,7 +106,6 @@ namespace UnityEngine.InputSystem
                 if (control.down == down) continue;
                 control.down = down;
                 if (down) control.pressedFrame = Engine.FrameCount;
-                else control.releasedFrame = Engine.FrameCount;
                 InputAction.Dispatch(key);
             }
         }
@@ -141,7 +117,6 @@ namespace UnityEngine.InputSystem
             {
                 control.down = false;
                 control.pressedFrame = -1;
-                control.releasedFrame = -1;
             }
         }
 
@@ -195,10 +170,7 @@ namespace UnityEngine.InputSystem
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
-        public string name => actionName;
-        public InputActionType type => actionType;
         public bool enabled => enabledValue;
-        public InputActionPhase phase => phaseValue;
 
         public BindingSyntax AddBinding(string path)
         {
@@ -252,10 +224,6 @@ namespace UnityEngine.InputSystem
             if (inProgress) Raise(canceled, InputActionPhase.Canceled, Vector2.zero);
             phaseValue = InputActionPhase.Disabled;
         }
-
-        public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(enabledValue ? lastValue : Vector2.zero);
-
-        public bool IsPressed() => enabledValue && lastValue != Vector2.zero;
 
         private static TValue Convert<TValue>(Vector2 value) where TValue : struct
         {
@@ -418,48 +386,34 @@ namespace UnityEngine.InputSystem
 
         public struct CallbackContext
         {
-            private readonly InputAction actionValue;
             private readonly InputActionPhase phaseValue;
             private readonly Vector2 value;
 
             internal CallbackContext(InputAction action, InputActionPhase phase, Vector2 value)
             {
-                actionValue = action;
                 phaseValue = phase;
                 this.value = value;
             }
 
-            public InputAction action => actionValue;
-            public InputActionPhase phase => phaseValue;
             public bool started => phaseValue == InputActionPhase.Started;
-            public bool performed => phaseValue == InputActionPhase.Performed;
             public bool canceled => phaseValue == InputActionPhase.Canceled;
-            public double time => Time.time;
 
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(value);
-
-            public bool ReadValueAsButton() => value != Vector2.zero;
         }
 
         public struct BindingSyntax
         {
-            private readonly InputAction actionValue;
-            internal BindingSyntax(InputAction action) { actionValue = action; }
-            public InputAction action => actionValue;
+            internal BindingSyntax(InputAction action) { }
         }
 
         public struct CompositeSyntax
         {
-            private readonly InputAction actionValue;
             private readonly Composite composite;
 
             internal CompositeSyntax(InputAction action, Composite composite)
             {
-                actionValue = action;
                 this.composite = composite;
             }
-
-            public InputAction action => actionValue;
 
             /// <summary>Binds a part ("Up", "Down", "Left", "Right") of the composite to a key path.</summary>
             public CompositeSyntax With(string name, string binding)
@@ -481,13 +435,10 @@ namespace UnityEngine.InputSystem
     /// <summary>A named group of actions, enabled and disabled together.</summary>
     public sealed class InputActionMap
     {
-        private readonly string mapName;
         private readonly List<InputAction> actionList = new List<InputAction>();
 
-        public InputActionMap(string name = null) { mapName = name; }
+        public InputActionMap(string name = null) { }
 
-        public string name => mapName;
-        public IReadOnlyList<InputAction> actions => actionList;
         public bool enabled => actionList.Any(a => a.enabled);
 
         public InputAction AddAction(string name, InputActionType type = default, string binding = null)
@@ -496,9 +447,6 @@ namespace UnityEngine.InputSystem
             actionList.Add(action);
             return action;
         }
-
-        public InputAction FindAction(string actionNameOrId) =>
-            actionList.FirstOrDefault(a => string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase));
 
         public void Enable()
         {

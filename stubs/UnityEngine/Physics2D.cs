@@ -11,9 +11,7 @@ namespace UnityEngine
     public class PhysicsMaterial2D : Object
     {
         public float friction = 0.4f;
-        public float bounciness;
 
-        public PhysicsMaterial2D() { }
         public PhysicsMaterial2D(string name) { this.name = name; }
     }
 
@@ -113,10 +111,6 @@ namespace UnityEngine
             set => pointsValue = value == null ? Array.Empty<Vector2>() : (Vector2[])value.Clone();
         }
 
-        public int pathCount => 1;
-        public Vector2[] GetPath(int index) => points;
-        public void SetPath(int index, Vector2[] path) => points = path;
-
         internal override bool IsPolygon => true;
 
         internal override Vector2[] WorldOutline()
@@ -139,29 +133,16 @@ namespace UnityEngine
     {
         internal Collider2D colliderValue;
 
-        public Collider2D collider => colliderValue;
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform => colliderValue != null ? colliderValue.transform : null;
-        public Rigidbody2D rigidbody => colliderValue != null ? colliderValue.attachedRigidbody : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.colliderValue != null;
     }
 
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) =>
-            Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) =>
-            Raycast(origin, direction, distance, DefaultRaycastLayers);
 
         /// <summary>
         /// The nearest solid collider on a layer in the mask: boxes give the normal of the face hit

@@ -28,13 +28,10 @@ namespace UnityEngine
         }
 
         public void SetInt(string name, int value) => ints[name] = value;
-
-        public int GetInt(string name) => ints.TryGetValue(name, out var value) ? value : 0;
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
 
         [NonSerialized] private Material instanceMaterial;
@@ -65,8 +62,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public bool flipX;
-        public bool flipY;
-        public Color color = Color.white;
 
         /// <summary>The sprite's size in world units around the transform position (its pivot).</summary>
         public override Bounds bounds
@@ -85,7 +80,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
+    public enum CompareFunction { NotEqual = 6 }
 
     /// <summary>The render pipeline's post-processing volume: only its weight.</summary>
     public class Volume : Behaviour
@@ -104,7 +99,7 @@ namespace UnityEngine.Tilemaps
 
 namespace UnityEngine.Playables
 {
-    public enum PlayState { Paused, Playing, Delayed }
+    public enum PlayState { Paused, Playing }
 
     /// <summary>Keeps its play state; no timeline is evaluated.</summary>
     public class PlayableDirector : Behaviour

@@ -9,13 +9,7 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
         LowerLeft,
-        LowerCenter,
         LowerRight
     }
 
@@ -130,12 +124,6 @@ namespace UnityEngine.UI
             set => navigationValue = value;
         }
 
-        public bool interactable
-        {
-            get => interactableValue;
-            set => interactableValue = value;
-        }
-
         /// <summary>Interactable itself and under no CanvasGroup that is not interactable.</summary>
         public virtual bool IsInteractable()
         {
@@ -149,11 +137,6 @@ namespace UnityEngine.UI
             }
             return true;
         }
-
-        public Selectable FindSelectableOnUp() => Find(MoveDirection.Up);
-        public Selectable FindSelectableOnDown() => Find(MoveDirection.Down);
-        public Selectable FindSelectableOnLeft() => Find(MoveDirection.Left);
-        public Selectable FindSelectableOnRight() => Find(MoveDirection.Right);
 
         internal Selectable Find(MoveDirection direction)
         {
