@@ -39,6 +39,9 @@ public class MenuTests
         play.Do("press Enter", "wait 1s", "hold Right 10");
         Assert.Null(play.Text("/GeneralMessage/Text"));
         Assert.True(play.HeroX > -2f);
+
+        play.Do(OpenItems).Do("press Down", "press Enter", "wait 5", "press Enter", "wait 1s");
+        Assert.Equal("That cannot be used now.", play.Text("/GeneralMessage/Text"));
         play.NoErrors();
     }
 
