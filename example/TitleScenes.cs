@@ -38,7 +38,7 @@ public static class TitleScenes
     }
 
     public static void Disclaimer() =>
-        Notice("DisclaimerCanvas", "This is a fan-made demo. Characters and places are fictional.", "Back", "Back to title");
+        Notice("DisclaimerCanvas", "This demo is a work of fiction: its characters and places are made up.", "Back", "Back to title");
 
     public static void EndDemo()
     {
