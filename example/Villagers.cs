@@ -218,8 +218,6 @@ public static class Villagers
                 Var("System", "Visits", VariableOperation.Add, 1))));
     }
 
-    private static string F(float value) => value.ToString("0.00", CultureInfo.InvariantCulture);
-
     /// <summary>
     /// The runner's position and facing, the emote over the hero, the bubble's sprite, the
     /// portraits on their slots, the shown image, the items, the variables and who runs events.
@@ -230,7 +228,7 @@ public static class Villagers
         if (runner != null)
         {
             var position = runner.transform.position;
-            facts["Runner"] = $"({F(position.x)}, {F(position.y)}) facing {runner.GetComponent<Character>().FacingDirection}";
+            facts["Runner"] = $"({World.F(position.x)}, {World.F(position.y)}) facing {runner.GetComponent<Character>().FacingDirection}";
         }
 
         var emote = Player.Instance?.EmoteLocation;
@@ -246,7 +244,7 @@ public static class Villagers
             if (portrait == null) continue;
             string Shown(Transform parts) => parts.Cast<Transform>().FirstOrDefault(part => part.gameObject.activeSelf)?.name ?? "none";
             facts["portrait " + slot.name] = $"{portrait.name.Replace("(Clone)", "")} {Shown(portrait.Expressions)}, arms {Shown(portrait.LeftArm)}/{Shown(portrait.RightArm)}, " +
-                $"tint {F(portrait.GetComponent<Image>().color.r)}, scale {F(portrait.transform.localScale.x)}";
+                $"tint {World.F(portrait.GetComponent<Image>().color.r)}, scale {World.F(portrait.transform.localScale.x)}";
         }
 
         // The choice slots share one path, so the list is told here, the selected one marked.

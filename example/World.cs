@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>The world facts the screen print adds to the texts: the hero, the sound and the camera.</summary>
 public static class World
 {
-    private static string F(float value) => value.ToString("0.00", CultureInfo.InvariantCulture);
+    public static string F(float value) => value.ToString("0.00", CultureInfo.InvariantCulture);
 
     public static void AddFacts(Dictionary<string, string> facts)
     {
