@@ -118,13 +118,13 @@ public class InventoryManager : MonoBehaviour
             }
             else
             {
-                // Clears the held item first so the player is not left holding an item that is
-                // gone.
-                if (dataManager.PlayerData.IsHoldingItem(currentlySelectedItem))
-                    dataManager.PlayerData.CurrentEquippedItem = null;
-
                 // Removes one unit only; a stack larger than 1 stays in the inventory.
                 DataManager.Instance.InventoryData.Remove(currentlySelectedItem);
+
+                // Clears the held item once none is left so the player is not left holding an
+                // item that is gone.
+                if (DataManager.Instance.InventoryData.GetExistingItem(currentlySelectedItem) == null && dataManager.PlayerData.IsHoldingItem(currentlySelectedItem))
+                    dataManager.PlayerData.CurrentEquippedItem = null;
             }
 
             ReturnToMainMenu(true, true, allowPlayerMovement);

@@ -26,7 +26,7 @@ public class KneelingState : GroundedState {
 
     public override void Exit(){
         this.player.Animator.SetBool("stand", false);
-        this.player.AllowMovement(true);
+        this.player.AllowMovement();
         base.Exit();
     }
 

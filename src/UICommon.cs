@@ -28,15 +28,17 @@ public static class UICommon
     {
         float rate = 4.0f;
         float progress = 0f;
+        float startAlpha = canvasGroup.alpha;
 
         // Input is blocked from the start of the fade-out so buttons cannot be pressed mid-fade.
         canvasGroup.interactable = false;
         canvasGroup.blocksRaycasts = false;
 
-        // The lerp target is -0.1, so alpha reaches zero a little before progress reaches 1.
+        // The fade starts from the current alpha; the lerp target is -0.1, so alpha reaches zero a
+        // little before progress reaches 1.
         while (progress <= 1)
         {
-            canvasGroup.alpha = Mathf.Lerp(1, -.1f, progress);
+            canvasGroup.alpha = Mathf.Lerp(startAlpha, -.1f, progress);
             progress += rate * Time.deltaTime;
 
             yield return null;

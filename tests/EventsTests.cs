@@ -96,6 +96,10 @@ public class EventsTests
         play.Do("wait 2s");
         Assert.Null(play.Text(Bubble));
         Assert.Null(play.Fact("events running"));
+        play.Do("press Z", "wait 1s");
+        Next(play).Do("wait 2s");
+        Assert.Null(play.Text(Bubble));
+        Assert.Null(play.Fact("events running"));
         play.NoErrors();
     }
 

@@ -49,13 +49,15 @@ public class MenuTests
     public void DroppingAsksFirstAndADenyDropItemIsKept()
     {
         using var play = new Play();
-        play.NewGame().Do(OpenChest).Do(OpenItems).Do("press Enter", "wait 5", "press Down", "press Down", "press Enter", "wait 1s");
+        play.NewGame().Do(OpenChest).Do(OpenItems).Do("press Enter", "wait 5", "press Down", "press Enter", "wait 5");
+        play.Do(OpenItems).Do("press Enter", "wait 5", "press Down", "press Down", "press Enter", "wait 1s");
         Assert.Equal("Are you sure you want to drop this??", play.Text("/YesNoCanvas/Question"));
         play.Do("press Escape", "wait 1s");
         Assert.Equal("/Menu/MenuCanvas/ItemOptions/Drop", play.Fact("selected"));
         Assert.Equal(2, Count("Apple"));
         play.Do("press Enter", "wait 1s", "press Enter", "wait 1s");
         Assert.Equal(1, Count("Apple"));
+        Assert.Equal("AppleThumbnail", play.Fact("held item"));
 
         play.Do(OpenItems).Do("press Down", "press Enter", "wait 5", "press Down", "press Down", "press Enter", "wait 1s", "press Enter", "wait 1s");
         Assert.Equal("You cannot drop that.", play.Text("/GeneralMessage/Text"));

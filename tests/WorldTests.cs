@@ -201,6 +201,7 @@ public class WorldTests
         Assert.Equal("kneelIdle", play.HeroState);
         play.Do("hold Up 5", "wait 0.5s");
         Assert.Equal("idle", play.HeroState);
+        Assert.NotNull(play.Text("/DPad/Text"));
 
         play.Do("press Z", "wait 0.5s");
         Assert.Equal("kneelIdle", play.HeroState);

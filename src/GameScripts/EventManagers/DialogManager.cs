@@ -68,6 +68,8 @@ namespace GameScripts.EventManagers
             }
 
             currentEvent = dialogEvent;
+            currentEvent.ClosingFlag = false;
+            currentEvent.CurrentDisplayTime = 0f;
             SetDialogProperties();
             SetDialogBoxLocation();
 
