@@ -1,10 +1,10 @@
 // A stand-in for the Unity engine: cameras, textures, render textures and sprites. Nothing is
 // drawn: cameras "render" by sending OnPreCull, OnPreRender and OnPostRender to their object's
-// scripts, render targets read back blank, and Texture2D writes and reads real PNG files.
+// scripts, render targets read back blank, and Texture2D writes and reads real PNG files
+// through the StbImageWriteSharp and StbImageSharp packages.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine
@@ -190,226 +190,63 @@ namespace UnityEngine
         public void Apply() { }
 
         /// <summary>A real PNG: 8-bit RGB (formats without alpha) or RGBA, rows from the top.</summary>
-        public byte[] EncodeToPNG() => Png.Encode(widthValue, heightValue, pixels, HasAlpha);
+        public byte[] EncodeToPNG()
+        {
+            var channels = HasAlpha ? 4 : 3;
+            var raw = new byte[widthValue * heightValue * channels];
+            var offset = 0;
+            for (var row = heightValue - 1; row >= 0; row--)
+            {
+                for (var x = 0; x < widthValue; x++)
+                {
+                    var c = pixels[row * widthValue + x];
+                    raw[offset++] = ToByte(c.r);
+                    raw[offset++] = ToByte(c.g);
+                    raw[offset++] = ToByte(c.b);
+                    if (HasAlpha) raw[offset++] = ToByte(c.a);
+                }
+            }
+            using (var output = new MemoryStream())
+            {
+                new StbImageWriteSharp.ImageWriter().WritePng(raw, widthValue, heightValue,
+                    HasAlpha ? StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha : StbImageWriteSharp.ColorComponents.RedGreenBlue, output);
+                return output.ToArray();
+            }
+        }
+
+        private static byte ToByte(float value) => (byte)Math.Round(Mathf.Clamp01(value) * 255f);
 
         /// <summary>
-        /// Reads a PNG: the texture takes its size and pixels (8-bit, non-interlaced images are
-        /// decoded; others keep blank pixels). False, and the texture unchanged, for anything else.
+        /// Reads a PNG (or another image the decoder knows): the texture takes its size and pixels.
+        /// False, and the texture unchanged, for anything else.
         /// </summary>
         public bool LoadImage(byte[] data) => LoadImage(data, false);
 
         public bool LoadImage(byte[] data, bool markNonReadable)
         {
-            if (!Png.TryDecode(data, out var width, out var height, out var decoded, out var hasAlpha)) return false;
-            format = hasAlpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
-            Resize(width, height);
-            if (decoded != null) pixels = decoded;
-            return true;
-        }
-    }
-
-    /// <summary>PNG writing and reading for Texture2D.</summary>
-    internal static class Png
-    {
-        private static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
-        private static uint[] crcTable;
-
-        internal static byte[] Encode(int width, int height, Color[] pixels, bool alpha)
-        {
-            var channels = alpha ? 4 : 3;
-            var raw = new byte[height * (width * channels + 1)];
-            var offset = 0;
-            for (var row = height - 1; row >= 0; row--)
-            {
-                raw[offset++] = 0; // filter: none
-                for (var x = 0; x < width; x++)
-                {
-                    var c = pixels[row * width + x];
-                    raw[offset++] = ToByte(c.r);
-                    raw[offset++] = ToByte(c.g);
-                    raw[offset++] = ToByte(c.b);
-                    if (alpha) raw[offset++] = ToByte(c.a);
-                }
-            }
-
-            byte[] compressed;
-            using (var buffer = new MemoryStream())
-            {
-                using (var zlib = new ZLibStream(buffer, CompressionLevel.Optimal, true)) zlib.Write(raw, 0, raw.Length);
-                compressed = buffer.ToArray();
-            }
-
-            var header = new byte[13];
-            WriteUInt32(header, 0, (uint)width);
-            WriteUInt32(header, 4, (uint)height);
-            header[8] = 8;                          // bit depth
-            header[9] = (byte)(alpha ? 6 : 2);      // colour type: RGBA or RGB
-            header[10] = 0; header[11] = 0; header[12] = 0;
-
-            using (var output = new MemoryStream())
-            {
-                output.Write(Signature, 0, Signature.Length);
-                WriteChunk(output, "IHDR", header);
-                WriteChunk(output, "IDAT", compressed);
-                WriteChunk(output, "IEND", Array.Empty<byte>());
-                return output.ToArray();
-            }
-        }
-
-        internal static bool TryDecode(byte[] data, out int width, out int height, out Color[] pixels, out bool hasAlpha)
-        {
-            width = height = 0;
-            pixels = null;
-            hasAlpha = false;
-            if (data == null || data.Length < 33) return false;
-            for (var i = 0; i < Signature.Length; i++) if (data[i] != Signature[i]) return false;
-
-            int bitDepth = 0, colourType = 0, interlace = 0;
-            var idat = new MemoryStream();
-            var offset = 8;
-            var sawHeader = false;
-            while (offset + 12 <= data.Length)
-            {
-                var length = (int)ReadUInt32(data, offset);
-                var type = System.Text.Encoding.ASCII.GetString(data, offset + 4, 4);
-                var body = offset + 8;
-                if (length < 0 || body + length + 4 > data.Length) return false;
-                if (type == "IHDR")
-                {
-                    width = (int)ReadUInt32(data, body);
-                    height = (int)ReadUInt32(data, body + 4);
-                    bitDepth = data[body + 8];
-                    colourType = data[body + 9];
-                    interlace = data[body + 12];
-                    sawHeader = true;
-                }
-                else if (type == "IDAT") idat.Write(data, body, length);
-                else if (type == "IEND") break;
-                offset = body + length + 4;
-            }
-            if (!sawHeader || width <= 0 || height <= 0) return false;
-            hasAlpha = colourType == 4 || colourType == 6 || colourType == 3;
-
-            var channels = colourType switch { 0 => 1, 2 => 3, 4 => 2, 6 => 4, _ => 0 };
-            if (bitDepth != 8 || channels == 0 || interlace != 0) return true; // size only
-
+            StbImageSharp.ImageResult image;
             try
             {
-                var stride = width * channels;
-                var raw = new byte[height * (stride + 1)];
-                idat.Position = 0;
-                using (var zlib = new ZLibStream(idat, CompressionMode.Decompress))
-                {
-                    var read = 0;
-                    while (read < raw.Length)
-                    {
-                        var n = zlib.Read(raw, read, raw.Length - read);
-                        if (n <= 0) return true; // truncated: size only
-                        read += n;
-                    }
-                }
-
-                var previous = new byte[stride];
-                var current = new byte[stride];
-                var result = new Color[width * height];
-                for (var row = 0; row < height; row++)
-                {
-                    var start = row * (stride + 1);
-                    var filter = raw[start];
-                    for (var i = 0; i < stride; i++)
-                    {
-                        int x = raw[start + 1 + i];
-                        int a = i >= channels ? current[i - channels] : 0;
-                        int b = previous[i];
-                        int c = i >= channels ? previous[i - channels] : 0;
-                        switch (filter)
-                        {
-                            case 1: x += a; break;
-                            case 2: x += b; break;
-                            case 3: x += (a + b) / 2; break;
-                            case 4: x += Paeth(a, b, c); break;
-                        }
-                        current[i] = (byte)x;
-                    }
-
-                    var y = height - 1 - row;
-                    for (var px = 0; px < width; px++)
-                    {
-                        var p = px * channels;
-                        Color colour;
-                        switch (channels)
-                        {
-                            case 1: colour = new Color(current[p] / 255f, current[p] / 255f, current[p] / 255f, 1f); break;
-                            case 2: colour = new Color(current[p] / 255f, current[p] / 255f, current[p] / 255f, current[p + 1] / 255f); break;
-                            case 3: colour = new Color(current[p] / 255f, current[p + 1] / 255f, current[p + 2] / 255f, 1f); break;
-                            default: colour = new Color(current[p] / 255f, current[p + 1] / 255f, current[p + 2] / 255f, current[p + 3] / 255f); break;
-                        }
-                        result[y * width + px] = colour;
-                    }
-                    var swap = previous; previous = current; current = swap;
-                }
-                pixels = result;
+                image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
             }
-            catch (InvalidDataException)
+            catch (Exception)
             {
-                pixels = null; // size only
+                return false;
+            }
+            var hasAlpha = image.SourceComp == StbImageSharp.ColorComponents.GreyAlpha || image.SourceComp == StbImageSharp.ColorComponents.RedGreenBlueAlpha;
+            format = hasAlpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
+            Resize(image.Width, image.Height);
+            for (var row = 0; row < image.Height; row++)
+            {
+                for (var x = 0; x < image.Width; x++)
+                {
+                    var p = (row * image.Width + x) * 4;
+                    var d = image.Data;
+                    pixels[(image.Height - 1 - row) * image.Width + x] = new Color(d[p] / 255f, d[p + 1] / 255f, d[p + 2] / 255f, d[p + 3] / 255f);
+                }
             }
             return true;
         }
-
-        private static int Paeth(int a, int b, int c)
-        {
-            var p = a + b - c;
-            var pa = Math.Abs(p - a);
-            var pb = Math.Abs(p - b);
-            var pc = Math.Abs(p - c);
-            if (pa <= pb && pa <= pc) return a;
-            return pb <= pc ? b : c;
-        }
-
-        private static byte ToByte(float value) => (byte)Math.Round(Mathf.Clamp01(value) * 255f);
-
-        private static void WriteChunk(Stream output, string type, byte[] body)
-        {
-            var typeBytes = System.Text.Encoding.ASCII.GetBytes(type);
-            var length = new byte[4];
-            WriteUInt32(length, 0, (uint)body.Length);
-            output.Write(length, 0, 4);
-            output.Write(typeBytes, 0, 4);
-            output.Write(body, 0, body.Length);
-            var crc = Crc32(Crc32(0xFFFFFFFFu, typeBytes), body) ^ 0xFFFFFFFFu;
-            var crcBytes = new byte[4];
-            WriteUInt32(crcBytes, 0, crc);
-            output.Write(crcBytes, 0, 4);
-        }
-
-        private static uint Crc32(uint crc, byte[] bytes)
-        {
-            if (crcTable == null)
-            {
-                var table = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    var c = n;
-                    for (var k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    table[n] = c;
-                }
-                crcTable = table;
-            }
-            foreach (var b in bytes) crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            return crc;
-        }
-
-        private static void WriteUInt32(byte[] buffer, int offset, uint value)
-        {
-            buffer[offset] = (byte)(value >> 24);
-            buffer[offset + 1] = (byte)(value >> 16);
-            buffer[offset + 2] = (byte)(value >> 8);
-            buffer[offset + 3] = (byte)value;
-        }
-
-        private static uint ReadUInt32(byte[] buffer, int offset) =>
-            (uint)(buffer[offset] << 24 | buffer[offset + 1] << 16 | buffer[offset + 2] << 8 | buffer[offset + 3]);
     }
 
     public class Sprite : Object
