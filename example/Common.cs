@@ -58,6 +58,7 @@ public static class Common
             ("ambient2Source", Source("Ambience2")),
             ("ambient3Source", Source("Ambience3")));
         sound.transform.Find("Music").GetComponent<AudioSource>().loop = true;
+        sound.transform.Find("Music").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sound\\Music\\Title");
 
         var transition = Obj("TransitionManager");
         var transitions = Obj("Transitions", transition.transform, typeof(Animator), typeof(AnimationCallback));
@@ -112,6 +113,7 @@ public static class Common
     {
         var osc = Obj("OSCManager");
         var canvas = Canvas("OSCCanvas", osc.transform);
+        canvas.GetComponent<Canvas>().sortingOrder = 100;
         GameObject Control(string name, string text) => Button(canvas.transform, name, text).gameObject;
         Add<OSCManager>(osc,
             ("oscCanvas", canvas.GetComponent<Canvas>()),

@@ -134,7 +134,10 @@ public static class Village
         equipped.SetActive(false);
         Add<ViewportManager>(viewport, ("canvasGroup", viewport.GetComponent<CanvasGroup>()), ("EquippedItemImage", equipped.GetComponent<Image>()));
 
-        Add<DebugActivator>(Obj("DebugActivator", null, typeof(RectTransform), typeof(Image)));
+        // Out of the hero's way: the collider is only for the pointer's click.
+        var debugActivator = Obj("DebugActivator", null, new Vector3(0, -20), typeof(RectTransform), typeof(Image), typeof(BoxCollider2D));
+        debugActivator.GetComponent<BoxCollider2D>().isTrigger = true;
+        Add<DebugActivator>(debugActivator);
     }
 
     private static void Dialog()

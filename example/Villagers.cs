@@ -189,11 +189,13 @@ public static class Villagers
         Obj("RunnerHome", null, new Vector3(-17, ground));
         var runnerPage = Page("RunnerGo", ExecutionTrigger.Interaction,
             Say("Runner", "Watch me run!"),
+            Say("Runner", "Here I go!", more: e => { e.DisplayForTime = "00:00:01"; e.RunInParallel = true; }),
             With(Move("Runner", MovementDirection.MoveLeft, 2), e => e.RunInParallel = true),
             E<DelayEvent>(e => e.WaitForMovementToStop = true),
             Move("Runner", MovementDirection.MoveRight, 2),
             Move("Runner", MovementDirection.MoveToTarget, target: "RunnerMark"),
             Move("Runner", MovementDirection.WarpToTarget, target: "RunnerHome"),
+            Move("Runner", MovementDirection.FaceRight),
             Move("Runner", MovementDirection.FaceLeft),
             Move("Runner", MovementDirection.FaceRight),
             Move("Runner", MovementDirection.FaceAwayFromPlayer),
@@ -235,7 +237,12 @@ public static class Villagers
         if (emote != null && emote.activeInHierarchy && emote.transform.childCount > 0) facts["emote"] = emote.transform.GetChild(0).name.Replace("(Clone)", "");
 
         var dialog = UnityEngine.Object.FindObjectOfType<DialogManager>();
-        if (dialog != null && Get<CanvasGroup>(dialog, "canvasGroup").alpha > 0) facts["bubble"] = Get<Image>(dialog, "dialogBoxImage").sprite?.name;
+        if (dialog != null && Get<CanvasGroup>(dialog, "canvasGroup").alpha > 0)
+        {
+            facts["bubble"] = Get<Image>(dialog, "dialogBoxImage").sprite?.name;
+            var box = Get<Transform>(dialog, "dialogBox").position;
+            facts["bubble place"] = $"({World.F(box.x)}, {World.F(box.y)}){(Get<Image>(dialog, "dialogBoxImage").transform.localScale.x < 0 ? " flipped" : "")}";
+        }
 
         var overlay = GameObject.Find("ConversationManager/ConversationCanvas/Overlay");
         foreach (var slot in overlay?.transform.Cast<Transform>() ?? Enumerable.Empty<Transform>())

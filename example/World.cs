@@ -34,8 +34,21 @@ public static class World
             facts["save preview"] = $"{sprite.rect.width}x{sprite.rect.height}";
         }
 
+        var controls = OSCManager.Instance != null ? OSCManager.Instance.GetComponentInChildren<Canvas>() : null;
+        if (controls != null) facts["controls layer"] = controls.sortingOrder.ToString(CultureInfo.InvariantCulture);
+        Scrollbar(facts, "item list scrollbar", "/Menu/MenuCanvas/Items/Scrollbar");
+        Scrollbar(facts, "save slots scrollbar", "/Menu/MenuCanvas/SaveLoad/Scrollbar");
+        Scrollbar(facts, "choices scrollbar", "/ChoiceManager/ChoiceCanvas/Choices/Scrollbar");
+
         Villagers.AddFacts(facts);
         WorldObjects.AddFacts(facts);
+    }
+
+    /// <summary>A scrollbar's value while it shows: active, its canvas group not at alpha 0.</summary>
+    private static void Scrollbar(Dictionary<string, string> facts, string name, string path)
+    {
+        var scrollbar = GameObject.Find(path);
+        if (scrollbar != null && scrollbar.GetComponentInParent<CanvasGroup>().alpha > 0) facts[name] = F(scrollbar.GetComponent<UnityEngine.UI.Scrollbar>().value);
     }
 
     private static void Source(Dictionary<string, string> facts, string name, AudioSource source)

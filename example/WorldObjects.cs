@@ -227,7 +227,9 @@ public static class WorldObjects
     private static void Grid2()
     {
         Talker("Waymarker", 106, Talk(MapChange(string.Empty, "ReturnPoint", "Forest", "ED_-_Town2", ScreenTransitionType.FadeQuick, "GalanorVillage")));
-        Talker("Herald", 108, Talk(E<ForwardToEndEvent>()));
+        Talker("Herald", 108, Talk(
+            E<VariableEvent>(e => { e.VariableDataStructure = "System"; e.VariableName = "MartasApple"; e.Operation = VariableOperation.Set; e.Value = 1; }),
+            E<ForwardToEndEvent>()));
 
         // Waves now and then: the timer starts the animator, the clip's end stops it.
         var idler = Track("Idler", Villager("Idler", new Vector3(110, 0.75f, 0), null, NPCMovementType.FixedAnimate));

@@ -196,7 +196,8 @@ namespace UnityEngine.EventSystems
         /// Host side: a pointer click on an object. While the current EventSystem and its input
         /// module are enabled, the nearest object at or above it with a select handler (a
         /// Selectable or a script) is selected, or the selection cleared if there is none, and the
-        /// nearest Button at or above it is pressed. Then OnMouseUp goes to the object's scripts.
+        /// nearest Button at or above it is pressed. Then OnMouseUp goes to the object's scripts
+        /// when it has a collider.
         /// </summary>
         public static void Click(GameObject target)
         {
@@ -223,7 +224,7 @@ namespace UnityEngine.EventSystems
                     }
                 }
             }
-            if (target != null && target.activeInHierarchy) target.SendMessage("OnMouseUp");
+            if (target != null && target.activeInHierarchy && target.GetComponent<Collider2D>() != null) target.SendMessage("OnMouseUp");
         }
 
         /// <summary>
