@@ -51,14 +51,15 @@ public static class Common
 
         var sound = Obj("SoundManager");
         AudioSource Source(string name) => Obj(name, sound.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+        var music = Source("Music");
+        music.loop = true;
+        music.clip = Resources.Load<AudioClip>("Sound\\Music\\Title");
         Add<SoundManager>(sound,
-            ("musicSource", Source("Music")),
+            ("musicSource", music),
             ("efxSource", Source("Effects")),
             ("ambient1Source", Source("Ambience1")),
             ("ambient2Source", Source("Ambience2")),
             ("ambient3Source", Source("Ambience3")));
-        sound.transform.Find("Music").GetComponent<AudioSource>().loop = true;
-        sound.transform.Find("Music").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sound\\Music\\Title");
 
         var transition = Obj("TransitionManager");
         var transitions = Obj("Transitions", transition.transform, typeof(Animator), typeof(AnimationCallback));

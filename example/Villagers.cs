@@ -239,9 +239,10 @@ public static class Villagers
         var dialog = UnityEngine.Object.FindObjectOfType<DialogManager>();
         if (dialog != null && Get<CanvasGroup>(dialog, "canvasGroup").alpha > 0)
         {
-            facts["bubble"] = Get<Image>(dialog, "dialogBoxImage").sprite?.name;
+            var bubble = Get<Image>(dialog, "dialogBoxImage");
+            facts["bubble"] = bubble.sprite?.name;
             var box = Get<Transform>(dialog, "dialogBox").position;
-            facts["bubble place"] = $"({World.F(box.x)}, {World.F(box.y)}){(Get<Image>(dialog, "dialogBoxImage").transform.localScale.x < 0 ? " flipped" : "")}";
+            facts["bubble place"] = $"({World.F(box.x)}, {World.F(box.y)}){(bubble.transform.localScale.x < 0 ? " flipped" : "")}";
         }
 
         var overlay = GameObject.Find("ConversationManager/ConversationCanvas/Overlay");

@@ -192,7 +192,8 @@ namespace UnityEngine
         /// <summary>A real PNG: 8-bit RGB (formats without alpha) or RGBA, rows from the top.</summary>
         public byte[] EncodeToPNG()
         {
-            var channels = HasAlpha ? 4 : 3;
+            var alpha = HasAlpha;
+            var channels = alpha ? 4 : 3;
             var raw = new byte[widthValue * heightValue * channels];
             var offset = 0;
             for (var row = heightValue - 1; row >= 0; row--)
@@ -203,13 +204,13 @@ namespace UnityEngine
                     raw[offset++] = ToByte(c.r);
                     raw[offset++] = ToByte(c.g);
                     raw[offset++] = ToByte(c.b);
-                    if (HasAlpha) raw[offset++] = ToByte(c.a);
+                    if (alpha) raw[offset++] = ToByte(c.a);
                 }
             }
             using (var output = new MemoryStream())
             {
                 new StbImageWriteSharp.ImageWriter().WritePng(raw, widthValue, heightValue,
-                    HasAlpha ? StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha : StbImageWriteSharp.ColorComponents.RedGreenBlue, output);
+                    alpha ? StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha : StbImageWriteSharp.ColorComponents.RedGreenBlue, output);
                 return output.ToArray();
             }
         }
@@ -236,12 +237,12 @@ namespace UnityEngine
             var hasAlpha = image.SourceComp == StbImageSharp.ColorComponents.GreyAlpha || image.SourceComp == StbImageSharp.ColorComponents.RedGreenBlueAlpha;
             format = hasAlpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
             Resize(image.Width, image.Height);
+            var d = image.Data;
             for (var row = 0; row < image.Height; row++)
             {
                 for (var x = 0; x < image.Width; x++)
                 {
                     var p = (row * image.Width + x) * 4;
-                    var d = image.Data;
                     pixels[(image.Height - 1 - row) * image.Width + x] = new Color(d[p] / 255f, d[p + 1] / 255f, d[p + 2] / 255f, d[p + 3] / 255f);
                 }
             }
