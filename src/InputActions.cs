@@ -1,12 +1,10 @@
-using System;
-using UnityEngine;
 using UnityEngine.InputSystem;
 
 /// <summary>
 /// The game's input actions: the Player map (movement, jump, interact, run, menu, debug) and the
-/// UI map (navigate, submit, cancel), bound to the keyboard.
+/// UI map (submit, cancel), bound to the keyboard.
 /// </summary>
-public class InputActions : IDisposable
+public class InputActions
 {
     private readonly InputActionMap m_Player;
     private readonly InputAction m_Player_Movement;
@@ -18,7 +16,6 @@ public class InputActions : IDisposable
     private IPlayerActions m_PlayerActionsCallbackInterface;
 
     private readonly InputActionMap m_UI;
-    private readonly InputAction m_UI_Navigate;
     private readonly InputAction m_UI_Submit;
     private readonly InputAction m_UI_Cancel;
 
@@ -40,19 +37,8 @@ public class InputActions : IDisposable
 
         // UI
         m_UI = new InputActionMap("UI");
-        m_UI_Navigate = m_UI.AddAction("Navigate", InputActionType.Value);
-        m_UI_Navigate.AddCompositeBinding("2DVector")
-            .With("Up", "<Keyboard>/upArrow")
-            .With("Down", "<Keyboard>/downArrow")
-            .With("Left", "<Keyboard>/leftArrow")
-            .With("Right", "<Keyboard>/rightArrow");
         m_UI_Submit = m_UI.AddAction("Submit", InputActionType.Button, "<Keyboard>/enter");
         m_UI_Cancel = m_UI.AddAction("Cancel", InputActionType.Button, "<Keyboard>/escape");
-    }
-
-    public void Dispose()
-    {
-        Disable();
     }
 
     public void Enable()
@@ -78,11 +64,8 @@ public class InputActions : IDisposable
         public InputAction @RunCancel => m_Wrapper.m_Player_RunCancel;
         public InputAction @Menu => m_Wrapper.m_Player_Menu;
         public InputAction @Debug => m_Wrapper.m_Player_Debug;
-        public InputActionMap Get() { return m_Wrapper.m_Player; }
-        public void Enable() { Get().Enable(); }
-        public void Disable() { Get().Disable(); }
-        public bool enabled => Get().enabled;
-        public static implicit operator InputActionMap(PlayerActions set) { return set.Get(); }
+        public void Enable() { m_Wrapper.m_Player.Enable(); }
+        public void Disable() { m_Wrapper.m_Player.Disable(); }
 
         public void SetCallbacks(IPlayerActions instance)
         {
@@ -139,14 +122,8 @@ public class InputActions : IDisposable
     {
         private InputActions m_Wrapper;
         public UIActions(InputActions wrapper) { m_Wrapper = wrapper; }
-        public InputAction @Navigate => m_Wrapper.m_UI_Navigate;
         public InputAction @Submit => m_Wrapper.m_UI_Submit;
         public InputAction @Cancel => m_Wrapper.m_UI_Cancel;
-        public InputActionMap Get() { return m_Wrapper.m_UI; }
-        public void Enable() { Get().Enable(); }
-        public void Disable() { Get().Disable(); }
-        public bool enabled => Get().enabled;
-        public static implicit operator InputActionMap(UIActions set) { return set.Get(); }
     }
     public UIActions @UI => new UIActions(this);
 

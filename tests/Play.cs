@@ -13,7 +13,6 @@ public sealed class Play : IDisposable
 {
     public readonly string DataPath = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
     public Session Session { get; private set; }
-    public string Output { get; private set; } = string.Empty;
 
     public Play()
     {
@@ -28,7 +27,7 @@ public sealed class Play : IDisposable
 
     public Play Do(params string[] commands)
     {
-        foreach (var command in commands) Output = Session.Run(command);
+        foreach (var command in commands) Session.Run(command);
         return this;
     }
 
