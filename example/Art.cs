@@ -91,6 +91,5 @@ public static class Art
         Clip("Wind", "Ambience");
         Clip("Birds", "Ambience");
         Clip("River", "Ambience");
-        Resources.Register("Prefabs/Backgrounds/Forest", Engine.CreateAsset(() => Village.Background("Forest", null)));
     }
 }

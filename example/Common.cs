@@ -93,13 +93,13 @@ public static class Common
         return main;
     }
 
-    public static EventSystem EventSystem(float delay = 0.25f)
+    public static EventSystem EventSystem()
     {
         var eventSystem = Obj("EventSystem", null, typeof(EventSystem), typeof(InputSystemUIInputModule));
         Add<InputDelay>(eventSystem,
             ("EventSystem", eventSystem.GetComponent<EventSystem>()),
             ("InputModule", eventSystem.GetComponent<InputSystemUIInputModule>()),
-            ("Delay", delay));
+            ("Delay", 0.25f));
         return eventSystem.GetComponent<EventSystem>();
     }
 

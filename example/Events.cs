@@ -18,6 +18,16 @@ public static class Events
         return gameEvent;
     }
 
+    public static VariableEvent Var(string structure, string name, VariableOperation operation, int value = 0, Action<VariableEvent> more = null) =>
+        E<VariableEvent>(e =>
+        {
+            e.VariableDataStructure = structure;
+            e.VariableName = name;
+            e.Operation = operation;
+            e.Value = value;
+            more?.Invoke(e);
+        });
+
     /// <summary>A page whose events get the ids 0, 1, 2... in the order given.</summary>
     public static EventPage Page(string name, ExecutionTrigger trigger, params BaseEvent[] events) =>
         Page(name, trigger, null, ExecutionType.Infinite, events);
@@ -93,20 +103,20 @@ public static class Events
         return villager;
     }
 
-    public static Conditions HasItem(Item item, int quantity, ItemLocationRequirement location = ItemLocationRequirement.ItemHeldInInventory) =>
+    public static Conditions HasItem(Item item, int quantity) =>
         Asset<Conditions>("Conditions", conditions => conditions.ItemConditions.Add(Asset<ItemEventCondition>("Condition", condition =>
         {
             condition.RequiredItem = item;
             condition.RequiredQuantity = quantity;
-            condition.ItemLocation = location;
+            condition.ItemLocation = ItemLocationRequirement.ItemHeldInInventory;
         })));
 
-    public static Conditions PlayTime(PlayTimeComparisonOperation operation, string start, string end = "") =>
+    public static Conditions PlayTime(PlayTimeComparisonOperation operation, string start) =>
         Asset<Conditions>("Conditions", conditions => conditions.PlayTimeConditions.Add(Asset<PlayTimeEventCondition>("Condition", condition =>
         {
             condition.ComparisonOperation = operation;
             condition.StartTime = start;
-            condition.EndTime = end;
+            condition.EndTime = string.Empty;
         })));
 
     /// <summary>An object (no character) with a trigger box the hero's hit boxes find and an EventManager.</summary>

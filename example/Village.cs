@@ -106,15 +106,11 @@ public static class Village
     /// </summary>
     private static void Chest()
     {
-        var chest = Obj("Chest", null, new Vector3(-3, 0.5f, 0), typeof(SpriteRenderer), typeof(BoxCollider2D));
-        chest.GetComponent<SpriteRenderer>().sprite = Art.Sprite("Chest", 16, 16);
-        chest.GetComponent<BoxCollider2D>().isTrigger = true;
-        var manager = Add<EventManager>(chest);
-        manager.EmoteDisplay = Events.Emote("EmoteLook");
-        manager.EventCollection = Events.Collection("Chest", Events.Page("Open", ExecutionTrigger.Interaction, null, ExecutionType.RunOnlyOnce,
+        var chest = Events.Thing("Chest", new Vector3(-3, 0.5f, 0), Events.Collection("Chest", Events.Page("Open", ExecutionTrigger.Interaction, null, ExecutionType.RunOnlyOnce,
             Events.E<ItemManipulationEvent>(e => { e.Item = Resources.Load<Item>("Items/Apple"); e.Quantity = 2; }),
             Events.E<ItemManipulationEvent>(e => { e.Item = Resources.Load<Item>("Items/Sword"); e.Quantity = 1; }),
-            Events.E<VariableEvent>(e => { e.VariableDataStructure = "File"; e.VariableName = "CurrentChapter"; e.Operation = VariableOperation.Set; e.Value = 1; })));
+            Events.Var("File", "CurrentChapter", VariableOperation.Set, 1))), Events.Emote("EmoteLook"));
+        chest.AddComponent<SpriteRenderer>().sprite = Art.Sprite("Chest", 16, 16);
     }
 
     private static void Managers(GameObject menu)
@@ -162,8 +158,7 @@ public static class Village
     private static void Conversation()
     {
         var manager = Obj("ConversationManager");
-        var canvas = Obj("ConversationCanvas", manager.transform, typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
-        canvas.GetComponent<CanvasGroup>().alpha = 0;
+        var canvas = Canvas("ConversationCanvas", manager.transform, 0f);
         var overlay = Obj("Overlay", canvas.transform, typeof(RectTransform));
         var slot = 0;
         foreach (var location in System.Enum.GetNames(typeof(ConversationLocation)))

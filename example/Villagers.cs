@@ -57,16 +57,6 @@ public static class Villagers
     private static ConversationDialogEvent Line(string speaker, string text) =>
         E<ConversationDialogEvent>(e => { e.Speaker = speaker; e.Text = text; });
 
-    private static VariableEvent Var(string structure, string name, VariableOperation operation, int value = 0, Action<VariableEvent> more = null) =>
-        E<VariableEvent>(e =>
-        {
-            e.VariableDataStructure = structure;
-            e.VariableName = name;
-            e.Operation = operation;
-            e.Value = value;
-            more?.Invoke(e);
-        });
-
     private static ItemManipulationEvent Items(Item item, ItemManipulationOperation operation, int quantity, bool show = true) =>
         E<ItemManipulationEvent>(e =>
         {
@@ -224,7 +214,7 @@ public static class Villagers
     /// The runner's position and facing, the emote over the hero, the bubble's sprite, the
     /// portraits on their slots, the shown image, the items, the variables and who runs events.
     /// </summary>
-    public static void AddFacts(Dictionary<string, string> facts)
+    public static void AddFacts(Dictionary<string, string> facts, Player player)
     {
         var runner = GameObject.Find("Runner");
         if (runner != null)
@@ -233,7 +223,7 @@ public static class Villagers
             facts["Runner"] = $"({World.F(position.x)}, {World.F(position.y)}) facing {runner.GetComponent<Character>().FacingDirection}";
         }
 
-        var emote = Player.Instance?.EmoteLocation;
+        var emote = player?.EmoteLocation;
         if (emote != null && emote.activeInHierarchy && emote.transform.childCount > 0) facts["emote"] = emote.transform.GetChild(0).name.Replace("(Clone)", "");
 
         var dialog = UnityEngine.Object.FindObjectOfType<DialogManager>();

@@ -27,12 +27,8 @@ public static class World
 
         var viewport = Object.FindObjectOfType<ViewportManager>();
         if (viewport != null && viewport.EquippedItemImage.gameObject.activeInHierarchy) facts["held item"] = viewport.EquippedItemImage.sprite?.name;
-        var preview = GameObjectExtensions.FindExt("/Menu/MenuCanvas/LoadImageFrame/Preview");
-        if (preview != null && preview.activeInHierarchy && preview.GetComponent<UnityEngine.UI.Image>().sprite != null)
-        {
-            var sprite = preview.GetComponent<UnityEngine.UI.Image>().sprite;
-            facts["save preview"] = $"{sprite.rect.width}x{sprite.rect.height}";
-        }
+        var sprite = GameObject.Find("/Menu/MenuCanvas/LoadImageFrame/Preview")?.GetComponent<UnityEngine.UI.Image>().sprite;
+        if (sprite != null) facts["save preview"] = $"{sprite.rect.width}x{sprite.rect.height}";
 
         var controls = OSCManager.Instance != null ? OSCManager.Instance.GetComponentInChildren<Canvas>() : null;
         if (controls != null) facts["controls layer"] = controls.sortingOrder.ToString(CultureInfo.InvariantCulture);
@@ -40,8 +36,8 @@ public static class World
         Scrollbar(facts, "save slots scrollbar", "/Menu/MenuCanvas/SaveLoad/Scrollbar");
         Scrollbar(facts, "choices scrollbar", "/ChoiceManager/ChoiceCanvas/Choices/Scrollbar");
 
-        Villagers.AddFacts(facts);
-        WorldObjects.AddFacts(facts);
+        Villagers.AddFacts(facts, player);
+        WorldObjects.AddFacts(facts, player);
     }
 
     /// <summary>A scrollbar's value while it shows: active, its canvas group not at alpha 0.</summary>

@@ -25,7 +25,7 @@ public static class WorldObjects
     {
         foreach (var name in new[] { "Forest", "Mountains" })
         {
-            if (Background(name) == null) Resources.Register("Prefabs/Backgrounds/" + name, Engine.CreateAsset(() => Village.Background(name, null)));
+            Resources.Register("Prefabs/Backgrounds/" + name, Engine.CreateAsset(() => Village.Background(name, null)));
         }
 
         foreach (var music in new[] { "Festival", "Highlands", "Harbor" }) Art.Clip(music, "Music");
@@ -52,7 +52,7 @@ public static class WorldObjects
         var variable = "World" + name;
         var pages = talks.Select((events, i) =>
         {
-            var next = E<VariableEvent>(e => { e.VariableDataStructure = "File"; e.VariableName = variable; e.Operation = VariableOperation.Set; e.Value = (i + 1) % talks.Length; });
+            var next = Var("File", variable, VariableOperation.Set, (i + 1) % talks.Length);
             var all = events.Append(next).ToArray();
             return i == 0
                 ? Page(name + i, ExecutionTrigger.Interaction, all)
@@ -103,7 +103,7 @@ public static class WorldObjects
         return box;
     }
 
-    private static RuntimeAnimatorController Controller(GameObject gameObject, string defaultState = null)
+    private static RuntimeAnimatorController Controller(GameObject gameObject, string defaultState)
     {
         var controller = new RuntimeAnimatorController(gameObject.name) { defaultState = defaultState };
         gameObject.GetComponent<Animator>().runtimeAnimatorController = controller;
@@ -228,7 +228,7 @@ public static class WorldObjects
     {
         Talker("Waymarker", 106, Talk(MapChange(string.Empty, "ReturnPoint", "Forest", "ED_-_Town2", ScreenTransitionType.FadeQuick, "GalanorVillage")));
         Talker("Herald", 108, Talk(
-            E<VariableEvent>(e => { e.VariableDataStructure = "System"; e.VariableName = "MartasApple"; e.Operation = VariableOperation.Set; e.Value = 1; }),
+            Var("System", "MartasApple", VariableOperation.Set, 1),
             E<ForwardToEndEvent>()));
 
         // Waves now and then: the timer starts the animator, the clip's end stops it.
@@ -241,9 +241,9 @@ public static class WorldObjects
         Mover("Pacer", 125, NPCMovementType.Boundary, 122, 128);
         Mover("Wanderer", 130, NPCMovementType.Random);
 
-        Creature("Rabbit", new Vector3(133, 0.5f, 0), "run", typeof(RunAwayBehavior),
+        Creature<RunAwayBehavior>("Rabbit", new Vector3(133, 0.5f, 0), "run",
             ("runAwayAnimation", "run"), ("runAwayTime", 1.5f), ("returnToStart", true), ("speed", 2f));
-        Creature("Butterfly", new Vector3(136, 2.5f, 0), "flutter", typeof(FloatAroundBehavior),
+        Creature<FloatAroundBehavior>("Butterfly", new Vector3(136, 2.5f, 0), "flutter",
             ("floatingAnimation", "flutter"), ("floatAroundTime", 2f), ("returnToStart", true), ("speed", 1f));
 
         var flowers = Obj("Flowers", null, new Vector3(138, 0.25f, 0));
@@ -265,7 +265,7 @@ public static class WorldObjects
     }
 
     /// <summary>A creature whose behaviour sits on a child, sensing the hero, as the behaviours expect.</summary>
-    private static void Creature(string name, Vector3 position, string moving, System.Type behaviour, params (string, object)[] fields)
+    private static void Creature<T>(string name, Vector3 position, string moving, params (string, object)[] fields) where T : Component
     {
         var creature = Track(name, Obj(name, null, position, typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(Animator)));
         creature.GetComponent<Rigidbody2D>().gravityScale = 0;
@@ -274,8 +274,7 @@ public static class WorldObjects
         Add<AnimationTimer>(creature, ("AnimationName", "idle"), ("delayTime", 2f));
         var sense = Obj("Sense", creature.transform);
         Trigger(sense, new Vector2(1, 1));
-        var component = sense.AddComponent(behaviour);
-        foreach (var (field, value) in fields) Set(component, field, value);
+        Add<T>(sense, fields);
     }
 
     /// <summary>The pet: Interact barks, then sits, then stands.</summary>
@@ -303,7 +302,7 @@ public static class WorldObjects
     private static string Layer(Animator animator) =>
         Enumerable.Range(0, animator.layerCount).Where(i => animator.GetLayerWeight(i) > 0).Select(i => animator.runtimeAnimatorController.layers[i]).FirstOrDefault();
 
-    public static void AddFacts(Dictionary<string, string> facts)
+    public static void AddFacts(Dictionary<string, string> facts, Player hero)
     {
         var camera = Camera.main;
         var vcam = camera != null ? camera.GetComponentInChildren<CinemachineVirtualCamera>(true) : null;
@@ -345,7 +344,6 @@ public static class WorldObjects
             facts[key.StartsWith("tilemap ") ? key : key.ToLowerInvariant()] = fact;
         }
 
-        var hero = Object.FindObjectOfType<Player>();
         if (hero != null && hero.Animator != null) facts["hero layer"] = Layer(hero.Animator);
     }
 }
