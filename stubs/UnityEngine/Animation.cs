@@ -11,9 +11,7 @@ namespace UnityEngine
     public enum AnimatorControllerParameterType
     {
         Float = 1,
-        Int = 3,
         Bool = 4,
-        Trigger = 9,
     }
 
     public class AnimatorControllerParameter
@@ -21,7 +19,6 @@ namespace UnityEngine
         public string name { get; set; }
         public AnimatorControllerParameterType type { get; set; }
         public float defaultFloat { get; set; }
-        public int defaultInt { get; set; }
         public bool defaultBool { get; set; }
 
         public AnimatorControllerParameter(string name, AnimatorControllerParameterType type)
@@ -94,7 +91,6 @@ namespace UnityEngine
             parameters.Add(new AnimatorControllerParameter(parameterName, type)
             {
                 defaultFloat = defaultValue,
-                defaultInt = (int)defaultValue,
                 defaultBool = defaultValue != 0f,
             });
             return this;
@@ -158,9 +154,7 @@ namespace UnityEngine
             return layerIndex >= 0 && layerIndex < layerWeights.Length ? layerWeights[layerIndex] : 0f;
         }
 
-        public void Play(string stateName) => Play(stateName, -1);
-
-        public void Play(string stateName, int layer)
+        public void Play(string stateName)
         {
             EnsureInitialized();
             var clip = runtimeAnimatorController?.FindClip(stateName);
@@ -221,8 +215,8 @@ namespace UnityEngine
             if (source == null) return;
             foreach (var parameter in source.parameters)
             {
-                if (parameter.type == AnimatorControllerParameterType.Bool || parameter.type == AnimatorControllerParameterType.Trigger) bools[parameter.name] = parameter.defaultBool;
-                else floats[parameter.name] = parameter.type == AnimatorControllerParameterType.Int ? parameter.defaultInt : parameter.defaultFloat;
+                if (parameter.type == AnimatorControllerParameterType.Bool) bools[parameter.name] = parameter.defaultBool;
+                else floats[parameter.name] = parameter.defaultFloat;
             }
             var start = source.DefaultClip;
             if (start != null) StartClip(start);

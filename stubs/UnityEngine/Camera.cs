@@ -1,9 +1,8 @@
 // A stand-in for the Unity engine: cameras, textures, render textures and sprites. Nothing is
 // drawn: cameras "render" by sending OnPreCull, OnPreRender and OnPostRender to their object's
-// scripts, render targets read back blank, and Texture2D writes and reads real PNG files
+// scripts, the screen reads back blank, and Texture2D writes and reads real PNG files
 // through the StbImageWriteSharp and StbImageSharp packages.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -12,37 +11,32 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         private Rect? pixelRectValue;
-        private float? aspectValue;
 
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public RenderTexture targetTexture { get; set; }
+
+        /// <summary>Always null: every camera draws to the screen.</summary>
+        public RenderTexture targetTexture { get; }
 
         /// <summary>The first enabled camera, active in the hierarchy, tagged "MainCamera".</summary>
         public static Camera main =>
             FindObjectsOfType<Camera>().FirstOrDefault(camera => camera.enabled && camera.CompareTag("MainCamera"));
 
-        /// <summary>The part of the screen (or target texture) drawn into; the whole of it by default.</summary>
+        /// <summary>The part of the screen drawn into; the whole of it by default.</summary>
         public Rect pixelRect
         {
-            get => pixelRectValue ?? new Rect(0, 0, TargetWidth, TargetHeight);
+            get => pixelRectValue ?? new Rect(0, 0, Screen.width, Screen.height);
             set => pixelRectValue = value;
         }
 
-        /// <summary>Width over height of the pixel rect unless set.</summary>
+        /// <summary>Width over height of the pixel rect.</summary>
         public float aspect
         {
             get
             {
-                if (aspectValue.HasValue) return aspectValue.Value;
                 var rect = pixelRect;
                 return rect.height > 0 ? rect.width / rect.height : (float)Screen.width / Screen.height;
             }
-            set => aspectValue = value;
         }
-
-        private int TargetWidth => targetTexture != null ? targetTexture.width : Screen.width;
-        private int TargetHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
         /// <summary>
         /// Orthographic projection onto Screen.width x Screen.height: the camera's position is the
@@ -94,13 +88,12 @@ namespace UnityEngine
             RenderAll();
         }
 
-        /// <summary>Renders every enabled camera active in the hierarchy, lowest depth first.</summary>
+        /// <summary>Renders every enabled camera active in the hierarchy.</summary>
         public static void RenderAll()
         {
-            var cameras = FindObjectsOfType<Camera>().Where(camera => camera.enabled).ToArray();
-            foreach (var camera in cameras.OrderBy(camera => camera.depth))
+            foreach (var camera in FindObjectsOfType<Camera>())
             {
-                if (camera && camera.isActiveAndEnabled) camera.Render();
+                if (camera.isActiveAndEnabled) camera.Render();
             }
         }
     }
@@ -109,15 +102,12 @@ namespace UnityEngine
     {
         RGB24 = 3,
         RGBA32 = 4,
-        RGB565 = 7,
-        R16 = 9,
-        DXT1 = 10,
     }
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; protected set; }
+        public int height { get; protected set; }
     }
 
     /// <summary>A render target. Nothing is drawn into it: reading it back gives blank pixels.</summary>
@@ -130,8 +120,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private Color[] pixels;
-        private int widthValue;
-        private int heightValue;
 
         public TextureFormat format { get; private set; }
 
@@ -143,45 +131,40 @@ namespace UnityEngine
             Resize(width, height);
         }
 
-        public override int width { get => widthValue; set { } }
-        public override int height { get => heightValue; set { } }
-
-        private bool HasAlpha => format != TextureFormat.RGB24 && format != TextureFormat.RGB565 && format != TextureFormat.DXT1 && format != TextureFormat.R16;
+        private bool HasAlpha => format != TextureFormat.RGB24;
 
         // A texture is at least 1x1: a zero-sized request gives a single pixel.
-        private void Resize(int width, int height)
+        private void Resize(int newWidth, int newHeight)
         {
-            widthValue = Math.Max(1, width);
-            heightValue = Math.Max(1, height);
-            pixels = new Color[widthValue * heightValue];
+            width = Math.Max(1, newWidth);
+            height = Math.Max(1, newHeight);
+            pixels = new Color[width * height];
             var blank = HasAlpha ? Color.clear : Color.black;
             for (var i = 0; i < pixels.Length; i++) pixels[i] = blank;
         }
 
         public void SetPixel(int x, int y, Color color)
         {
-            if (x < 0 || y < 0 || x >= widthValue || y >= heightValue) return;
-            pixels[y * widthValue + x] = Normalize(color);
+            if (x < 0 || y < 0 || x >= width || y >= height) return;
+            pixels[y * width + x] = Normalize(color);
         }
 
         private Color Normalize(Color color) => HasAlpha ? color : new Color(color.r, color.g, color.b, 1f);
 
         /// <summary>
-        /// Copies a rectangle of the active render target (the screen when none) to (destX, destY).
-        /// Nothing is ever drawn, so the copied pixels are blank: clear, or black without alpha.
+        /// Copies a rectangle of the screen to (destX, destY). Nothing is ever drawn, so the copied
+        /// pixels are blank: clear, or black without alpha.
         /// </summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
             var blank = Normalize(Color.clear);
-            var sourceWidth = RenderTexture.active != null ? RenderTexture.active.width : Screen.width;
-            var sourceHeight = RenderTexture.active != null ? RenderTexture.active.height : Screen.height;
             for (var y = 0; y < (int)source.height; y++)
             {
                 for (var x = 0; x < (int)source.width; x++)
                 {
                     var sx = (int)source.x + x;
                     var sy = (int)source.y + y;
-                    if (sx < 0 || sy < 0 || sx >= sourceWidth || sy >= sourceHeight) continue;
+                    if (sx < 0 || sy < 0 || sx >= Screen.width || sy >= Screen.height) continue;
                     SetPixel(destX + x, destY + y, blank);
                 }
             }
@@ -194,13 +177,13 @@ namespace UnityEngine
         {
             var alpha = HasAlpha;
             var channels = alpha ? 4 : 3;
-            var raw = new byte[widthValue * heightValue * channels];
+            var raw = new byte[width * height * channels];
             var offset = 0;
-            for (var row = heightValue - 1; row >= 0; row--)
+            for (var row = height - 1; row >= 0; row--)
             {
-                for (var x = 0; x < widthValue; x++)
+                for (var x = 0; x < width; x++)
                 {
-                    var c = pixels[row * widthValue + x];
+                    var c = pixels[row * width + x];
                     raw[offset++] = ToByte(c.r);
                     raw[offset++] = ToByte(c.g);
                     raw[offset++] = ToByte(c.b);
@@ -209,7 +192,7 @@ namespace UnityEngine
             }
             using (var output = new MemoryStream())
             {
-                new StbImageWriteSharp.ImageWriter().WritePng(raw, widthValue, heightValue,
+                new StbImageWriteSharp.ImageWriter().WritePng(raw, width, height,
                     alpha ? StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha : StbImageWriteSharp.ColorComponents.RedGreenBlue, output);
                 return output.ToArray();
             }
@@ -221,9 +204,7 @@ namespace UnityEngine
         /// Reads a PNG (or another image the decoder knows): the texture takes its size and pixels.
         /// False, and the texture unchanged, for anything else.
         /// </summary>
-        public bool LoadImage(byte[] data) => LoadImage(data, false);
-
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             StbImageSharp.ImageResult image;
             try
@@ -252,7 +233,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
 
@@ -271,7 +251,6 @@ namespace UnityEngine
             if (texture == null) throw new ArgumentNullException(nameof(texture));
             return new Sprite
             {
-                texture = texture,
                 rect = rect,
                 pixelsPerUnit = pixelsPerUnit,
                 pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
@@ -283,9 +262,7 @@ namespace UnityEngine
         public static Sprite Blank(string name, int widthPixels, int heightPixels, float pixelsPerUnit = 100f)
         {
             var texture = new Texture2D(widthPixels, heightPixels) { name = name };
-            var sprite = Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), pixelsPerUnit);
-            sprite.name = name;
-            return sprite;
+            return Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), pixelsPerUnit);
         }
     }
 }

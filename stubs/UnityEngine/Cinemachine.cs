@@ -3,6 +3,7 @@
 // shape and shaken by its perlin gains, then hands the state to its extensions and raises
 // CinemachineCore.CameraUpdatedEvent. Plain and deterministic.
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace Cinemachine
@@ -34,7 +35,7 @@ namespace Cinemachine
 
         /// <summary>
         /// The engine's step after LateUpdate: the live virtual camera (enabled and active in the
-        /// hierarchy; the highest Priority, then the first found) places Camera.main, then
+        /// hierarchy; the first found) places Camera.main, then
         /// CameraUpdatedEvent is raised with the main camera's brain (null when it has none).
         /// </summary>
         internal static void UpdateVirtualCameras()
@@ -42,12 +43,7 @@ namespace Cinemachine
             var camera = Camera.main;
             if (camera == null) return;
 
-            CinemachineVirtualCameraBase live = null;
-            foreach (var vcam in UnityEngine.Object.FindObjectsOfType<CinemachineVirtualCameraBase>())
-            {
-                if (!vcam.enabled) continue;
-                if (live == null || vcam.Priority > live.Priority) live = vcam;
-            }
+            var live = UnityEngine.Object.FindObjectsOfType<CinemachineVirtualCameraBase>().FirstOrDefault(vcam => vcam.enabled);
 
             if (live != null) live.UpdateCamera(camera, Time.deltaTime);
 
@@ -71,8 +67,6 @@ namespace Cinemachine
 
     public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
-        public int m_Priority = 10;
-
         [SerializeField]
         private Transform m_Follow;
 
@@ -80,19 +74,11 @@ namespace Cinemachine
         private Vector3? restPosition;
         private Vector3 lastOutput;
 
-        public int Priority
-        {
-            get => m_Priority;
-            set => m_Priority = value;
-        }
-
         public Transform Follow
         {
             get => m_Follow;
             set => m_Follow = value;
         }
-
-        public CameraState State { get; private set; }
 
         /// <summary>
         /// Places the camera: on the Follow target's x and y (the camera keeps its z) and inside
@@ -136,7 +122,6 @@ namespace Cinemachine
                 }
             }
 
-            State = state;
             lastOutput = state.FinalPosition;
             camera.transform.position = lastOutput;
         }

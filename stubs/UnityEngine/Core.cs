@@ -49,8 +49,8 @@ namespace UnityEngine
         public override int GetHashCode() => instanceId;
         public override string ToString() => $"{name} ({GetType().FullName})";
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position);
 
         public static void Destroy(Object obj) => Engine.Destroy(obj, false);
         public static void DestroyImmediate(Object obj) => Engine.Destroy(obj, true);
@@ -134,24 +134,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (componentType == typeof(RectTransform) || componentType == typeof(Transform))
-            {
-                if (componentType == typeof(RectTransform) && !(transformValue is RectTransform))
-                {
-                    var rect = new RectTransform();
-                    rect.CopyFrom(transformValue);
-                    rect.gameObjectValue = this;
-                    components[components.IndexOf(transformValue)] = rect;
-                    foreach (var child in transformValue.children) child.parentValue = rect;
-                    if (transformValue.parentValue != null)
-                    {
-                        var siblings = transformValue.parentValue.children;
-                        siblings[siblings.IndexOf(transformValue)] = rect;
-                    }
-                    transformValue = rect;
-                }
-                return transformValue;
-            }
+            if (typeof(Transform).IsAssignableFrom(componentType)) return transformValue;
 
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObjectValue = this;
@@ -254,11 +237,7 @@ namespace UnityEngine
             set { if (gameObjectValue != null) gameObjectValue.name = value; else base.name = value; }
         }
 
-        public string tag
-        {
-            get => gameObject.tag;
-            set => gameObject.tag = value;
-        }
+        public string tag => gameObject.tag;
 
         public bool CompareTag(string tagName) => gameObject.CompareTag(tagName);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -321,82 +300,64 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        private readonly Stack<IEnumerator> routines = new Stack<IEnumerator>();
+        private readonly IEnumerator routine;
         internal bool finished;
         private int resumeFrame;
         private float resumeTime = -1f;
         private bool waitingForEndOfFrame;
-        private Coroutine waitingFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            routines.Push(routine);
+            this.routine = routine;
         }
 
         internal bool ReadyInUpdate =>
-            !finished && !waitingForEndOfFrame && Engine.FrameCount >= resumeFrame && Time.time >= resumeTime - 1E-05f &&
-            (waitingFor == null || waitingFor.finished);
+            !finished && !waitingForEndOfFrame && Engine.FrameCount >= resumeFrame && Time.time >= resumeTime - 1E-05f;
 
         internal bool ReadyAtEndOfFrame => !finished && waitingForEndOfFrame;
 
         internal void Step()
         {
             waitingForEndOfFrame = false;
-            waitingFor = null;
             resumeTime = -1f;
-            while (!finished)
+            if (finished) return;
+            if (owner == null || !owner.gameObject.activeInHierarchy)
             {
-                if (owner == null || !owner.gameObject.activeInHierarchy)
-                {
-                    finished = true;
+                finished = true;
+                return;
+            }
+
+            bool moved;
+            try
+            {
+                moved = routine.MoveNext();
+            }
+            catch (Exception exception)
+            {
+                Debug.LogException(exception);
+                finished = true;
+                return;
+            }
+
+            if (!moved)
+            {
+                finished = true;
+                return;
+            }
+
+            switch (routine.Current)
+            {
+                case WaitForSeconds wait:
+                    resumeTime = Time.time + wait.seconds;
+                    resumeFrame = Engine.FrameCount + 1;
                     return;
-                }
-
-                var routine = routines.Peek();
-                bool moved;
-                try
-                {
-                    moved = routine.MoveNext();
-                }
-                catch (Exception exception)
-                {
-                    Debug.LogException(exception);
-                    finished = true;
+                case WaitForEndOfFrame _:
+                    waitingForEndOfFrame = true;
                     return;
-                }
-
-                if (!moved)
-                {
-                    routines.Pop();
-                    if (routines.Count == 0)
-                    {
-                        finished = true;
-                        return;
-                    }
-                    continue;
-                }
-
-                switch (routine.Current)
-                {
-                    case IEnumerator nested:
-                        routines.Push(nested);
-                        continue;
-                    case WaitForSeconds wait:
-                        resumeTime = Time.time + wait.seconds;
-                        resumeFrame = Engine.FrameCount + 1;
-                        return;
-                    case WaitForEndOfFrame _:
-                        waitingForEndOfFrame = true;
-                        return;
-                    case Coroutine other:
-                        waitingFor = other;
-                        resumeFrame = Engine.FrameCount + 1;
-                        return;
-                    default:
-                        resumeFrame = Engine.FrameCount + 1;
-                        return;
-                }
+                default:
+                    resumeFrame = Engine.FrameCount + 1;
+                    return;
             }
         }
     }
@@ -416,11 +377,7 @@ namespace UnityEngine
             set => localPosition = parentValue == null ? value : value - parentValue.position;
         }
 
-        public Transform parent
-        {
-            get => parentValue;
-            set => SetParent(value);
-        }
+        public Transform parent => parentValue;
 
         public Transform root
         {
@@ -433,15 +390,6 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-
-        internal void CopyFrom(Transform other)
-        {
-            localPosition = other.localPosition;
-            localScale = other.localScale;
-            localRotation = other.localRotation;
-            parentValue = other.parentValue;
-            children.AddRange(other.children);
-        }
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
@@ -534,8 +482,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
     }
 
     public static class Application
@@ -644,7 +592,7 @@ namespace UnityEngine
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        private static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string), (MethodInfo method, bool takesArgument)> messageCache = new Dictionary<(Type, string), (MethodInfo, bool)>();
         private static string pendingScene;
         private static int sceneHandle;
 
@@ -738,10 +686,10 @@ namespace UnityEngine
             BeforeFrame?.Invoke();
             RunStarts();
 
-            Broadcast("FixedUpdate", true);
+            Broadcast("FixedUpdate");
             FixedStep?.Invoke();
 
-            Broadcast("Update", true);
+            Broadcast("Update");
             foreach (var coroutine in Coroutines.ToArray())
             {
                 if (coroutine.ReadyInUpdate) coroutine.Step();
@@ -750,7 +698,7 @@ namespace UnityEngine
 
             // Scripts woken during Update start before LateUpdate, as the engine's delayed start does.
             RunStarts();
-            Broadcast("LateUpdate", true);
+            Broadcast("LateUpdate");
             AfterLateUpdate?.Invoke();
 
             foreach (var coroutine in Coroutines.ToArray())
@@ -815,16 +763,16 @@ namespace UnityEngine
         private static bool IsPendingDestroy(Component component) =>
             pendingDestroy.Contains(component) || pendingDestroy.OfType<GameObject>().Any(g => component.transform.IsChildOf(g.transform));
 
-        private static void Broadcast(string message, bool onlyStarted)
+        private static void Broadcast(string message)
         {
             foreach (var behaviour in behaviours.ToArray())
             {
-                if (!behaviour.isActiveAndEnabled || (onlyStarted && !behaviour.started)) continue;
+                if (!behaviour.isActiveAndEnabled || !behaviour.started) continue;
                 SendMessage(behaviour, message);
             }
         }
 
-        internal static IEnumerable<Behaviour> LiveBehaviours() => behaviours.Where(b => !b.destroyed).ToArray();
+        internal static IEnumerable<Behaviour> LiveBehaviours() => behaviours.ToArray();
 
         internal static IEnumerable<GameObject> SceneObjects() => gameObjects.Where(g => !g.isAsset && !g.destroyed);
 
@@ -832,11 +780,11 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject))
             {
-                return SceneObjects().Where(g => includeInactive || g.activeInHierarchy).ToArray();
+                return SceneObjects().Where(g => includeInactive || g.activeInHierarchy);
             }
 
             var result = new List<Object>();
-            foreach (var gameObject in SceneObjects().ToArray())
+            foreach (var gameObject in SceneObjects())
             {
                 if (!includeInactive && !gameObject.activeInHierarchy) continue;
                 foreach (var component in gameObject.components)
@@ -889,7 +837,7 @@ namespace UnityEngine
                     {
                         if (component is Behaviour behaviour && behaviour.awoken && behaviour.enabledValue && !behaviour.destroyed) SendMessage(behaviour, "OnDisable");
                     }
-                    foreach (var coroutine in Coroutines.Where(c => c.owner != null && c.owner.gameObjectValue == target)) coroutine.finished = true;
+                    StopCoroutines(target);
                 }
             }
         }
@@ -978,9 +926,14 @@ namespace UnityEngine
                 component.destroyed = true;
                 if (component is Behaviour b) behaviours.Remove(b);
             }
-            foreach (var coroutine in Coroutines.Where(c => c.owner != null && c.owner.gameObjectValue == gameObject)) coroutine.finished = true;
+            StopCoroutines(gameObject);
             gameObject.destroyed = true;
             gameObjects.Remove(gameObject);
+        }
+
+        private static void StopCoroutines(GameObject gameObject)
+        {
+            foreach (var coroutine in Coroutines.Where(c => c.owner != null && c.owner.gameObjectValue == gameObject)) coroutine.finished = true;
         }
 
         /// <summary>
@@ -990,20 +943,22 @@ namespace UnityEngine
         public static void SendMessage(Object target, string message, object argument = null)
         {
             var type = target.GetType();
-            if (!messageCache.TryGetValue((type, message), out var method))
+            if (!messageCache.TryGetValue((type, message), out var found))
             {
+                MethodInfo method = null;
                 for (var current = type; current != null && method == null; current = current.BaseType)
                 {
                     method = current.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .FirstOrDefault(m => m.Name == message && m.GetParameters().Length <= 1);
                 }
-                messageCache[(type, message)] = method;
+                found = (method, method != null && method.GetParameters().Length == 1);
+                messageCache[(type, message)] = found;
             }
 
-            if (method == null) return;
+            if (found.method == null) return;
             try
             {
-                method.Invoke(target, method.GetParameters().Length == 0 ? null : new[] { argument });
+                found.method.Invoke(target, found.takesArgument ? new[] { argument } : null);
             }
             catch (TargetInvocationException exception)
             {
@@ -1015,7 +970,7 @@ namespace UnityEngine
         /// Instantiate: clones a GameObject tree with its components, names the copy
         /// "&lt;name&gt;(Clone)" and re-points references that lead inside the clone.
         /// </summary>
-        internal static Object Clone(Object original, Vector3? position, Transform parent)
+        internal static Object Clone(Object original, Vector3 position)
         {
             if (original is ScriptableObject scriptable)
             {
@@ -1031,21 +986,19 @@ namespace UnityEngine
             clone.name = sourceObject.name + "(Clone)";
             Remap(sourceObject, map);
 
-            clone.transform.localPosition = position ?? sourceObject.transform.localPosition;
-            if (parent != null) clone.transform.SetParent(parent, false);
-            SetScene(clone, parent != null ? parent.gameObject.sceneValue : ActiveScene);
+            clone.transform.localPosition = position;
+            SetScene(clone, ActiveScene);
             RefreshActive(clone);
             return original is GameObject ? clone : map[original];
         }
 
         private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var clone = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var clone = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes) { tag = source.tag, layer = source.layer };
             clone.isAsset = false;
             clone.activeSelfValue = source.activeSelfValue;
             clone.activeInHierarchyValue = false;
             map[source] = clone;
-            if (source.transform is RectTransform) clone.AddComponent(typeof(RectTransform));
             map[source.transform] = clone.transform;
             clone.transform.localPosition = source.transform.localPosition;
             clone.transform.localScale = source.transform.localScale;
@@ -1064,7 +1017,6 @@ namespace UnityEngine
                 copy.gameObjectValue = clone;
                 clone.components.Add(copy);
                 Register(copy);
-                if (component is Behaviour sourceBehaviour) ((Behaviour)copy).enabledValue = sourceBehaviour.enabledValue;
                 map[component] = copy;
             }
 
@@ -1099,8 +1051,7 @@ namespace UnityEngine
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsNotSerialized || field.IsInitOnly) continue;
-                    var serialized = engineType || allFields || field.IsPublic || field.IsDefined(typeof(SerializeField), true) ||
-                                     field.Name.EndsWith("k__BackingField") && engineType;
+                    var serialized = engineType || allFields || field.IsPublic || field.IsDefined(typeof(SerializeField), true);
                     if (!serialized) continue;
                     field.SetValue(target, CopyValue(field.GetValue(source), remap));
                 }

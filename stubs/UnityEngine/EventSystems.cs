@@ -17,11 +17,6 @@ namespace UnityEngine.EventSystems
         void OnSelect(BaseEventData eventData);
     }
 
-    public interface IDeselectHandler : IEventSystemHandler
-    {
-        void OnDeselect(BaseEventData eventData);
-    }
-
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
@@ -64,12 +59,6 @@ namespace UnityEngine.EventSystems
                 }
                 return null;
             }
-            set
-            {
-                if (value == null) return;
-                systems.Remove(value);
-                systems.Add(value);
-            }
         }
 
         /// <summary>Selected when the event system starts, as the scene stores it.</summary>
@@ -93,9 +82,7 @@ namespace UnityEngine.EventSystems
             systems.Remove(this);
         }
 
-        public void SetSelectedGameObject(GameObject selectedObject) => SetSelectedGameObject(selectedObject, new BaseEventData(this));
-
-        public void SetSelectedGameObject(GameObject selectedObject, BaseEventData pointer)
+        public void SetSelectedGameObject(GameObject selectedObject)
         {
             if (selectionGuard)
             {
@@ -107,9 +94,8 @@ namespace UnityEngine.EventSystems
             selectionGuard = true;
             try
             {
-                Execute<IDeselectHandler>(selected, handler => handler.OnDeselect(pointer));
                 selected = selectedObject;
-                Execute<ISelectHandler>(selected, handler => handler.OnSelect(pointer));
+                Execute<ISelectHandler>(selected, handler => handler.OnSelect(new BaseEventData(this)));
             }
             finally
             {
@@ -119,17 +105,15 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// Calls the handlers on the object's active, enabled components; a script's exception is
-        /// logged, as the engine's ExecuteEvents does. Returns whether any handler was found.
+        /// logged, as the engine's ExecuteEvents does.
         /// </summary>
-        internal static bool Execute<T>(GameObject target, Action<T> call) where T : class, IEventSystemHandler
+        internal static void Execute<T>(GameObject target, Action<T> call) where T : class, IEventSystemHandler
         {
-            if (target == null || !target.activeInHierarchy) return false;
-            var found = false;
+            if (target == null || !target.activeInHierarchy) return;
             foreach (var component in target.GetComponents<Component>())
             {
                 if (!(component is T handler)) continue;
                 if (component is Behaviour behaviour && !behaviour.isActiveAndEnabled) continue;
-                found = true;
                 try
                 {
                     call(handler);
@@ -139,7 +123,6 @@ namespace UnityEngine.EventSystems
                     Debug.LogException(exception);
                 }
             }
-            return found;
         }
 
         protected virtual void Update()

@@ -24,8 +24,7 @@ namespace UnityEngine.InputSystem
     public enum InputActionType
     {
         Value,
-        Button,
-        PassThrough
+        Button
     }
 
     public enum InputActionPhase
@@ -37,14 +36,8 @@ namespace UnityEngine.InputSystem
         Canceled
     }
 
-    public abstract class InputDevice
-    {
-    }
-
     public sealed class KeyControl
     {
-        internal KeyControl(Key key) { }
-
         internal bool down;
         internal int pressedFrame = -1;
 
@@ -57,7 +50,7 @@ namespace UnityEngine.InputSystem
     /// queued and applied, in order, at the start of the next frame, where every enabled action
     /// hears them before the scripts' Update.
     /// </summary>
-    public sealed class Keyboard : InputDevice
+    public sealed class Keyboard
     {
         private static readonly Keyboard instance = new Keyboard();
         private readonly Dictionary<Key, KeyControl> keys = new Dictionary<Key, KeyControl>();
@@ -65,7 +58,7 @@ namespace UnityEngine.InputSystem
 
         private Keyboard()
         {
-            foreach (Key key in Enum.GetValues(typeof(Key))) keys[key] = new KeyControl(key);
+            foreach (Key key in Enum.GetValues(typeof(Key))) keys[key] = new KeyControl();
         }
 
         public static Keyboard current => instance;
@@ -138,7 +131,7 @@ namespace UnityEngine.InputSystem
     /// An action bound to keys, or to a "2DVector" composite of four keys. While enabled it hears
     /// the keyboard: a Button goes started and performed on press and canceled on release; a Value
     /// goes started and performed when it leaves zero, performed as it changes, canceled back at
-    /// zero; a PassThrough is performed on every change.
+    /// zero.
     /// </summary>
     public sealed class InputAction
     {
@@ -163,31 +156,22 @@ namespace UnityEngine.InputSystem
         {
             actionName = name;
             actionType = type;
-            if (binding != null) AddBinding(binding);
+            if (binding != null) keys.Add(ParsePath(binding));
         }
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
-        public bool enabled => enabledValue;
-
-        public BindingSyntax AddBinding(string path)
-        {
-            keys.Add(ParsePath(path));
-            return new BindingSyntax(this);
-        }
-
         public CompositeSyntax AddCompositeBinding(string composite)
         {
-            if (!string.Equals(composite, "2DVector", StringComparison.OrdinalIgnoreCase) &&
-                !string.Equals(composite, "Dpad", StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(composite, "2DVector", StringComparison.OrdinalIgnoreCase))
             {
                 throw new NotSupportedException("Only 2DVector composites are known here: " + composite);
             }
             var part = new Composite();
             composites.Add(part);
-            return new CompositeSyntax(this, part);
+            return new CompositeSyntax(part);
         }
 
         private static Key ParsePath(string path)
@@ -228,8 +212,6 @@ namespace UnityEngine.InputSystem
         private static TValue Convert<TValue>(Vector2 value) where TValue : struct
         {
             if (typeof(TValue) == typeof(Vector2)) return (TValue)(object)value;
-            if (typeof(TValue) == typeof(float)) return (TValue)(object)(value.y == 0 ? value.x : value.magnitude);
-            if (typeof(TValue) == typeof(bool)) return (TValue)(object)(value != Vector2.zero);
             throw new InvalidOperationException("Cannot read a " + typeof(TValue).Name + " from this action.");
         }
 
@@ -244,11 +226,7 @@ namespace UnityEngine.InputSystem
             {
                 float Down(Key k) => k != Key.None && keyboard[k].isPressed ? 1f : 0f;
                 var vector = new Vector2(Down(composite.right) - Down(composite.left), Down(composite.up) - Down(composite.down));
-                if (vector != Vector2.zero)
-                {
-                    var length = vector.magnitude;
-                    return new Vector2(vector.x / length, vector.y / length);
-                }
+                if (vector != Vector2.zero) return vector.normalized;
             }
             foreach (var key in keys)
             {
@@ -260,7 +238,7 @@ namespace UnityEngine.InputSystem
         private void Raise(Action<CallbackContext> handlers, InputActionPhase callbackPhase, Vector2 value)
         {
             if (handlers == null) return;
-            var context = new CallbackContext(this, callbackPhase, value);
+            var context = new CallbackContext(callbackPhase, value);
             foreach (Action<CallbackContext> handler in handlers.GetInvocationList())
             {
                 try
@@ -282,36 +260,32 @@ namespace UnityEngine.InputSystem
                 case InputActionType.Button:
                 {
                     var pressedNow = Keyboard.current[changedKey].isPressed;
+                    lastValue = value;
                     if (phaseValue == InputActionPhase.Waiting && pressedNow && value != Vector2.zero)
                     {
-                        lastValue = value;
-                        phaseValue = InputActionPhase.Started;
-                        Raise(started, InputActionPhase.Started, value);
-                        if (!enabledValue) return;
-                        phaseValue = InputActionPhase.Performed;
-                        Raise(performed, InputActionPhase.Performed, value);
+                        StartAndPerform(value);
                     }
                     else if (phaseValue == InputActionPhase.Performed && value == Vector2.zero)
                     {
-                        lastValue = value;
                         phaseValue = InputActionPhase.Waiting;
                         Raise(canceled, InputActionPhase.Canceled, value);
-                    }
-                    else
-                    {
-                        lastValue = value;
                     }
                     break;
                 }
                 case InputActionType.Value:
                     ChangeValue(value);
                     break;
-                case InputActionType.PassThrough:
-                    lastValue = value;
-                    phaseValue = InputActionPhase.Performed;
-                    Raise(performed, InputActionPhase.Performed, value);
-                    break;
             }
+        }
+
+        /// <summary>Started, then performed unless a started handler disabled the action.</summary>
+        private void StartAndPerform(Vector2 value)
+        {
+            phaseValue = InputActionPhase.Started;
+            Raise(started, InputActionPhase.Started, value);
+            if (!enabledValue) return;
+            phaseValue = InputActionPhase.Performed;
+            Raise(performed, InputActionPhase.Performed, value);
         }
 
         private void ChangeValue(Vector2 value)
@@ -326,11 +300,7 @@ namespace UnityEngine.InputSystem
             }
             else if (wasZero)
             {
-                phaseValue = InputActionPhase.Started;
-                Raise(started, InputActionPhase.Started, value);
-                if (!enabledValue) return;
-                phaseValue = InputActionPhase.Performed;
-                Raise(performed, InputActionPhase.Performed, value);
+                StartAndPerform(value);
             }
             else
             {
@@ -351,8 +321,7 @@ namespace UnityEngine.InputSystem
                 action.needsInitialCheck = false;
                 var value = action.CurrentValue();
                 if (value == Vector2.zero) continue;
-                if (action.actionType == InputActionType.Value) action.ChangeValue(value);
-                else action.Update(Key.None);
+                action.ChangeValue(value);
             }
         }
 
@@ -389,7 +358,7 @@ namespace UnityEngine.InputSystem
             private readonly InputActionPhase phaseValue;
             private readonly Vector2 value;
 
-            internal CallbackContext(InputAction action, InputActionPhase phase, Vector2 value)
+            internal CallbackContext(InputActionPhase phase, Vector2 value)
             {
                 phaseValue = phase;
                 this.value = value;
@@ -401,16 +370,11 @@ namespace UnityEngine.InputSystem
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(value);
         }
 
-        public struct BindingSyntax
-        {
-            internal BindingSyntax(InputAction action) { }
-        }
-
         public struct CompositeSyntax
         {
             private readonly Composite composite;
 
-            internal CompositeSyntax(InputAction action, Composite composite)
+            internal CompositeSyntax(Composite composite)
             {
                 this.composite = composite;
             }
@@ -438,8 +402,6 @@ namespace UnityEngine.InputSystem
         private readonly List<InputAction> actionList = new List<InputAction>();
 
         public InputActionMap(string name = null) { }
-
-        public bool enabled => actionList.Any(a => a.enabled);
 
         public InputAction AddAction(string name, InputActionType type = default, string binding = null)
         {

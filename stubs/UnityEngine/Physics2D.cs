@@ -69,22 +69,25 @@ namespace UnityEngine
         internal virtual Vector2[] WorldOutline()
         {
             var (min, max) = Aabb();
-            return new[] { min, new Vector2(max.x, min.y), max, new Vector2(min.x, max.y) };
+            return PhysicsWorld.Corners(min, max);
         }
 
         internal virtual bool IsPolygon => false;
+
+        /// <summary>A box of the given size centred on the collider's origin.</summary>
+        private protected (Vector2 min, Vector2 max) CentredBox(Vector2 size)
+        {
+            var centre = WorldOrigin;
+            var half = new Vector2(Mathf.Abs(size.x), Mathf.Abs(size.y)) * 0.5f;
+            return (centre - half, centre + half);
+        }
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
 
-        internal override (Vector2 min, Vector2 max) Aabb()
-        {
-            var centre = WorldOrigin;
-            var half = new Vector2(Mathf.Abs(size.x), Mathf.Abs(size.y)) * 0.5f;
-            return (centre - half, centre + half);
-        }
+        internal override (Vector2 min, Vector2 max) Aabb() => CentredBox(size);
     }
 
     /// <summary>Treated as its axis-aligned box.</summary>
@@ -92,12 +95,7 @@ namespace UnityEngine
     {
         public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
 
-        internal override (Vector2 min, Vector2 max) Aabb()
-        {
-            var centre = WorldOrigin;
-            var half = new Vector2(Mathf.Abs(size.x), Mathf.Abs(size.y)) * 0.5f;
-            return (centre - half, centre + half);
-        }
+        internal override (Vector2 min, Vector2 max) Aabb() => CentredBox(size);
     }
 
     public class PolygonCollider2D : Collider2D
@@ -133,9 +131,7 @@ namespace UnityEngine
     {
         internal Collider2D colliderValue;
 
-        public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
-        public float distance { get; set; }
 
         public static implicit operator bool(RaycastHit2D hit) => hit.colliderValue != null;
     }
@@ -161,7 +157,7 @@ namespace UnityEngine
                 if (t < bestDistance)
                 {
                     bestDistance = t;
-                    best = new RaycastHit2D { colliderValue = collider, point = origin + dir * t, normal = normal, distance = t };
+                    best = new RaycastHit2D { colliderValue = collider, normal = normal };
                 }
             }
             return best;
@@ -194,12 +190,12 @@ namespace UnityEngine
             var colliders = LiveColliders();
             var owners = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
             var solids = colliders.Where(c => !c.isTrigger && owners[c] == null).ToArray();
+            var solidsByBody = colliders.Where(c => !c.isTrigger && owners[c] != null).ToLookup(c => owners[c]);
 
             foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
             {
-                if (body.destroyed || !body.gameObject.activeInHierarchy) continue;
                 var velocity = body.velocity + Physics2D.gravity * body.gravityScale * dt;
-                var own = colliders.Where(c => !c.isTrigger && ReferenceEquals(owners[c], body)).ToArray();
+                var own = solidsByBody[body].ToArray();
                 if (own.Length == 0)
                 {
                     body.transform.position += (Vector3)(velocity * dt);
@@ -392,9 +388,11 @@ namespace UnityEngine
             var boxesOverlap = amin.x < bmax.x && bmin.x < amax.x && amin.y < bmax.y && bmin.y < amax.y;
             if (!a.IsPolygon && !b.IsPolygon) return boxesOverlap;
             if (!(amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y)) return false;
-            var outlineA = a.IsPolygon ? Grow(a.WorldOutline(), skin) : new[] { amin, new Vector2(amax.x, amin.y), amax, new Vector2(amin.x, amax.y) };
+            var outlineA = a.IsPolygon ? Grow(a.WorldOutline(), skin) : Corners(amin, amax);
             return OutlinesOverlap(outlineA, b.WorldOutline());
         }
+
+        internal static Vector2[] Corners(Vector2 min, Vector2 max) => new[] { min, new Vector2(max.x, min.y), max, new Vector2(min.x, max.y) };
 
         private static Vector2[] Grow(Vector2[] outline, float skin)
         {

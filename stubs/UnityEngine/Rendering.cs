@@ -2,14 +2,11 @@
 // colour and the timeline's PlayableDirector. Nothing is drawn: each keeps the state the scripts
 // set and read.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Material : Object
     {
-        [NonSerialized] private Dictionary<string, int> ints = new Dictionary<string, int>();
-
         public Vector2 mainTextureOffset { get; set; }
 
         /// <summary>The host's materials.</summary>
@@ -24,36 +21,18 @@ namespace UnityEngine
             if (source == null) return;
             name = source.name;
             mainTextureOffset = source.mainTextureOffset;
-            foreach (var pair in source.ints) ints[pair.Key] = pair.Value;
         }
 
-        public void SetInt(string name, int value) => ints[name] = value;
+        /// <summary>Nothing is drawn, so no shader property is kept.</summary>
+        public void SetInt(string name, int value) { }
     }
 
     public class Renderer : Component
     {
-        public Material sharedMaterial;
-
         [NonSerialized] private Material instanceMaterial;
 
-        /// <summary>This renderer's own copy of its shared material, made on first use, as in the engine.</summary>
-        public Material material
-        {
-            get
-            {
-                if (instanceMaterial == null)
-                {
-                    instanceMaterial = new Material(sharedMaterial);
-                    if (sharedMaterial != null) instanceMaterial.name = sharedMaterial.name + " (Instance)";
-                }
-                return instanceMaterial;
-            }
-            set
-            {
-                instanceMaterial = value;
-                sharedMaterial = value;
-            }
-        }
+        /// <summary>This renderer's own material, a blank one made on first use.</summary>
+        public Material material => instanceMaterial ??= new Material(string.Empty);
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
@@ -68,7 +47,7 @@ namespace UnityEngine
         {
             get
             {
-                if (sprite == null) return new Bounds(transform.position, Vector3.zero);
+                if (sprite == null) return base.bounds;
                 var spriteBounds = sprite.bounds;
                 return new Bounds(transform.position + spriteBounds.center, spriteBounds.size);
             }

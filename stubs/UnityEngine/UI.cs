@@ -68,16 +68,12 @@ namespace UnityEngine.UI
     }
 
     [Serializable]
-    public struct Navigation : IEquatable<Navigation>, IEngineCloneable
+    public struct Navigation : IEngineCloneable
     {
-        [Flags]
         public enum Mode
         {
-            None = 0,
-            Horizontal = 1,
-            Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
+            Automatic,
+            Explicit
         }
 
         private Mode modeValue;
@@ -94,10 +90,6 @@ namespace UnityEngine.UI
 
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
 
-        public bool Equals(Navigation other) =>
-            mode == other.mode && ReferenceEquals(up, other.up) && ReferenceEquals(down, other.down) &&
-            ReferenceEquals(left, other.left) && ReferenceEquals(right, other.right);
-
         public object CloneWith(Func<Object, Object> remap) => new Navigation
         {
             mode = mode,
@@ -109,9 +101,8 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Navigation: Explicit goes to the set targets; Automatic (and Horizontal / Vertical on their
-    /// axis) goes to the previous (up, left) or next (down, right) active, interactable Selectable
-    /// sibling.
+    /// Navigation: Explicit goes to the set targets; Automatic goes to the previous (up, left) or
+    /// next (down, right) active, interactable Selectable sibling.
     /// </summary>
     public class Selectable : UIBehaviour
     {
@@ -153,18 +144,13 @@ namespace UnityEngine.UI
                 }
             }
 
-            var horizontal = direction == MoveDirection.Left || direction == MoveDirection.Right;
-            if (horizontal && (nav.mode & Navigation.Mode.Horizontal) == 0) return null;
-            if (!horizontal && (nav.mode & Navigation.Mode.Vertical) == 0) return null;
-
             var parent = transform.parent;
             if (parent == null) return null;
             var step = direction == MoveDirection.Up || direction == MoveDirection.Left ? -1 : 1;
             for (var i = transform.GetSiblingIndex() + step; i >= 0 && i < parent.childCount; i += step)
             {
                 var candidate = parent.GetChild(i).gameObject.GetComponent<Selectable>();
-                if (candidate != null && candidate.IsActive() && candidate.IsInteractable() &&
-                    candidate.navigationValue.mode != Navigation.Mode.None)
+                if (candidate != null && candidate.IsActive() && candidate.IsInteractable())
                 {
                     return candidate;
                 }
@@ -187,11 +173,10 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Invokes onClick when the button is active, enabled and interactable, as a submit or click does.</summary>
-        internal bool Press()
+        internal void Press()
         {
-            if (!IsActive() || !IsInteractable()) return false;
+            if (!IsActive() || !IsInteractable()) return;
             onClickValue.Invoke();
-            return true;
         }
     }
 
