@@ -53,7 +53,7 @@ public static class Common
         AudioSource Source(string name) => Obj(name, sound.transform, typeof(AudioSource)).GetComponent<AudioSource>();
         var music = Source("Music");
         music.loop = true;
-        music.clip = Resources.Load<AudioClip>("Sound\\Music\\Title");
+        music.clip = Resources.Load<AudioClip>("Sound/Music/Title");
         Add<SoundManager>(sound,
             ("musicSource", music),
             ("efxSource", Source("Effects")),

@@ -24,9 +24,8 @@ public class CameraChangeFollower : BaseEvent {
 
     private void StartFollowing() {
         var virtualCamera = GameObjectExtensions.FindExt("/Cameras/Main Camera/CM vcam1").GetComponent<CinemachineVirtualCamera>();
-        // Looks up the target. If it is missing, the error comes from the .transform access before
-        // the null check is reached.
-        var target = GameObjectExtensions.FindExt(this.TargetPath).transform;
+        // Looks up the target. If it is missing, the error below names the path.
+        var target = GameObjectExtensions.FindExt(this.TargetPath)?.transform;
         if (target != null) {
             virtualCamera.Follow = target;
             virtualCamera.enabled = true;

@@ -28,6 +28,9 @@ public class CameraEffectsManager : MonoBehaviour
         {
             //complete the previous event so it cleans itself up
             currentShakeEvent.CompleteEvent();
+            // The camera goes back to its state from before the running shake, which BeginShake
+            // saves again.
+            gameCamera.enabled = currentCameraState;
         }
 
         currentShakeEvent = cameraShakeEvent;
@@ -60,7 +63,8 @@ public class CameraEffectsManager : MonoBehaviour
 
     private void Update()
     {
-        if (shakeTimer > 0)
+        // A blocking shake always ends here, even one whose duration is zero.
+        if (shakeTimer > 0 || (currentShakeEvent != null && !currentShakeEvent.RunInParallel))
         {
             shakeTimer -= Time.deltaTime;
 

@@ -20,6 +20,8 @@ public class CameraSync : MonoBehaviour
 
     Camera thisCamera;
 
+    UnityEngine.Events.UnityAction<CinemachineBrain> cameraUpdated;
+
     internal bool cropFrameXAndY;
 
     internal bool cropFrameXOrY;
@@ -47,7 +49,16 @@ public class CameraSync : MonoBehaviour
         thisCamera = GetComponent<Camera>();
         pixelPerfectCamera = mainCamera.GetComponent<PixelPerfectCamera>();
 
-        CinemachineCore.CameraUpdatedEvent.AddListener(brain => { UpdatePosition(); });
+        cameraUpdated = brain => { UpdatePosition(); };
+        CinemachineCore.CameraUpdatedEvent.AddListener(cameraUpdated);
+    }
+
+    /// <summary>
+    /// Unity callback on script's destroy event: the shared camera event stops calling it.
+    /// </summary>
+    private void OnDestroy()
+    {
+        CinemachineCore.CameraUpdatedEvent.RemoveListener(cameraUpdated);
     }
 
     /// <summary>
@@ -61,7 +72,7 @@ public class CameraSync : MonoBehaviour
         }
         else
         {
-            thisCamera.pixelRect = new Rect(0, 0, 1, 1);
+            thisCamera.rect = new Rect(0, 0, 1, 1);
         }
     }
 

@@ -182,8 +182,8 @@ public class ChoiceManager : MonoBehaviour
     private void Update()
     {
         //sometimes the choice manager doesn't set the selected object correctly (usually because of executing events)
-        //so this keeps it forcibly trying to find the first item
-        if (isChoiceShowing && EventSystem.current.currentSelectedGameObject == null)
+        //so this keeps it forcibly trying to find the first item, when there is one
+        if (isChoiceShowing && EventSystem.current.currentSelectedGameObject == null && choicesList.transform.childCount > 0)
         {
             currentNoChoiceSelectedTimer += Time.deltaTime;
 

@@ -300,7 +300,7 @@ public class DataManager : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(loadedSaveData.CurrentBGMusic))
         {
-            SoundManager.Instance.ChangeMusic(Resources.Load<AudioClip>($"Sound\\Music\\{loadedSaveData.CurrentBGMusic}"), loadedSaveData.CurrentBGMusicVolume);
+            SoundManager.Instance.ChangeMusic(Resources.Load<AudioClip>($"Sound/Music/{loadedSaveData.CurrentBGMusic}"), loadedSaveData.CurrentBGMusicVolume);
         }
         else
         {
@@ -309,7 +309,7 @@ public class DataManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(loadedSaveData.CurrentAmbient1Sound))
         {
-            SoundManager.Instance.ChangeAmbientMusic(Resources.Load<AudioClip>($"Sound\\Ambience\\{loadedSaveData.CurrentAmbient1Sound}"), 1, loadedSaveData.CurrentAmbient1Volume);
+            SoundManager.Instance.ChangeAmbientMusic(Resources.Load<AudioClip>($"Sound/Ambience/{loadedSaveData.CurrentAmbient1Sound}"), 1, loadedSaveData.CurrentAmbient1Volume);
         }
         else
         {
@@ -318,7 +318,7 @@ public class DataManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(loadedSaveData.CurrentAmbient2Sound))
         {
-            SoundManager.Instance.ChangeAmbientMusic(Resources.Load<AudioClip>($"Sound\\Ambience\\{loadedSaveData.CurrentAmbient2Sound}"), 2, loadedSaveData.CurrentAmbient2Volume);
+            SoundManager.Instance.ChangeAmbientMusic(Resources.Load<AudioClip>($"Sound/Ambience/{loadedSaveData.CurrentAmbient2Sound}"), 2, loadedSaveData.CurrentAmbient2Volume);
         }
         else
         {
@@ -327,7 +327,7 @@ public class DataManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(loadedSaveData.CurrentAmbient3Sound))
         {
-            SoundManager.Instance.ChangeAmbientMusic(Resources.Load<AudioClip>($"Sound\\Ambience\\{loadedSaveData.CurrentAmbient3Sound}"), 3, loadedSaveData.CurrentAmbient3Volume);
+            SoundManager.Instance.ChangeAmbientMusic(Resources.Load<AudioClip>($"Sound/Ambience/{loadedSaveData.CurrentAmbient3Sound}"), 3, loadedSaveData.CurrentAmbient3Volume);
         }
         else
         {

@@ -119,8 +119,9 @@ public class EventManager : Interactable
             }
         }
 
-        // The handler is removed so that a later run does not call it a second time.
+        // The handlers are removed so that a later run does not call them a second time.
         finishedEvent.OnEventComplete -= EventCompleted;
+        finishedEvent.OnPeekNextEvent -= PeekNextEvent;
 
         if (!finishedEvent.RunInParallel)
         {

@@ -16,7 +16,7 @@ public static class GameObjectExtensions
     public static GameObject FindExt(this string path)
     {
         return Object.FindObjectsOfType<GameObject>(true)
-            .SingleOrDefault(gameObj => gameObj.transform.GetPath() == path);
+            .FirstOrDefault(gameObj => gameObj.transform.GetPath() == path);
     }
 
     public static T GetComponentOrParentComponent<T>(this GameObject targetObject)

@@ -32,13 +32,15 @@ public class GroundedState : PlayerState{
         base.LogicUpdate();
         this.currentYVelocity = this.player.CurrentVelocity.y;
         // Counts only while moving downward faster than 0.05 and touching neither ground nor a
-        // slope. The timer keeps its value between separate falls.
+        // slope. The timer starts again from zero for each separate fall.
         if ((!this.isGrounded && !this.isOnSlope && -0.05 > this.currentYVelocity)) {
             this.currentFallDetectionTime += Time.deltaTime;
             if (this.currentFallDetectionTime > this.fallDetectionTime) {
                 this.currentFallDetectionTime = 0f;
                 this.player.PlayerStateMachine.ChangeState(this.player.InAirState);
             }
+        } else {
+            this.currentFallDetectionTime = 0f;
         }
     }
 

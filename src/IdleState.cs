@@ -32,6 +32,7 @@ public class IdleState : GroundedState{
             // A jump is not started while events are executing, even if the jump input is held.
             if (((base.jumpInput && this.player.CanJump) && (!this.player.ExecutingEvents))) {
                 base.playerStateMachine.ChangeState(this.player.JumpState);
+                return;
             }
 
             if (this.player.IsOnLadder) {

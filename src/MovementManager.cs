@@ -156,8 +156,8 @@ public class MovementManager : MonoBehaviour
         // Resets NewLocation so the same event object recalculates its destination when reused.
         movementEvent.NewLocation = Vector3.zero;
 
-        // Events run through ExecuteEvent are removed here; the loop in Update sees the shorter
-        // list.
+        // Events run through ExecuteEvent are removed here; the loop in Update goes on over its
+        // copy of the list.
         if (RunEvents)
             EventsToRun.Remove(movementEvent);
 
@@ -235,9 +235,10 @@ public class MovementManager : MonoBehaviour
             if (EventsToRun.Count == 0)
                 RunEvents = false;
 
-            for (int i = 0; i < EventsToRun.Count; i++)
+            // A copy is walked, so an event that finishes and leaves the list does not make the
+            // loop skip the one after it.
+            foreach (var movementEvent in EventsToRun.ToArray())
             {
-                var movementEvent = EventsToRun[i];
                 ExecuteSingleMovement(movementEvent);
             }
         }

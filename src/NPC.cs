@@ -49,10 +49,10 @@ public class NPC : Character {
     private void ChangeDirection() {
         var loops = 0;
         var hasValidDirection = false;
+        // Pick a random number between 0 and 1 to determine which way to move first
+        var random = UnityEngine.Random.Range(0, 2);
         // Only Boundary movement counts attempts; the other types accept the first random pick.
         while (!hasValidDirection) {
-            // Pick a random number between 0 and 1 to determine which way to move
-            var random = UnityEngine.Random.Range(0, 2);
             switch (random) {
                 // Move left
                 case 0:
@@ -77,6 +77,8 @@ public class NPC : Character {
                     hasValidDirection = true;
                 }
                 loops++;
+                // The next attempt tries the other side.
+                random = 1 - random;
             }
             // Doesn't need to be set in a boundary, so just ignore it
             else {
@@ -85,8 +87,8 @@ public class NPC : Character {
 
             // Couldn't Set a valid direction within 10 loops, so the NPC likely isn't in the boundaries
             if (loops == 10) {
-                // With only two directions, ten failed picks means neither side fits inside the
-                // area.
+                // The attempts take turns on each side, so ten failed ones mean neither side fits
+                // inside the area.
                 throw new Exception("NPC:" + gameObject.name + ", couldn't find a spot to move. Please check speed, movement length, boundary");
             }
         }
@@ -135,7 +137,7 @@ public class NPC : Character {
                 ActivateLayer(string.IsNullOrEmpty(CustomAnimationLayer) ? "Walking" : CustomAnimationLayer);
 
                 // Move towards the player's position
-                CurrentVelocity = (targetPosition - transform.position).normalized;
+                CurrentVelocity = (targetPosition - transform.position).normalized * Speed;
                 // Move the NPC
                 gameObject.transform.position = Vector2.MoveTowards(gameObject.transform.position, targetPosition, Speed * Time.deltaTime);
 

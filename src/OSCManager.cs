@@ -116,6 +116,6 @@ public class OSCManager : MonoBehaviour
 
         if (currentlySelectedInGameMenuItem != null)
             if (EventSystem.current?.currentSelectedGameObject == null)
-                EventSystem.current.SetSelectedGameObject(currentlySelectedInGameMenuItem);
+                EventSystem.current?.SetSelectedGameObject(currentlySelectedInGameMenuItem);
     }
 }

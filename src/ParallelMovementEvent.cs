@@ -31,7 +31,7 @@ public class ParallelMovementEvent : BaseEvent
 
     public override void ProcessEvent()
     {
-        // An empty list never reaches the count, so the event never completes.
+        // An empty list has no child to report, so it completes at once below.
         numberOfEventsToRun = EventsToRun.Count;
         var movementManager = FindObjectOfType<MovementManager>();
 
@@ -44,6 +44,11 @@ public class ParallelMovementEvent : BaseEvent
         // Reset after subscribing; this relies on no child finishing before RunEvents is set.
         numberOfEventsComplete = 0;
         movementManager.RunEvents = true;
+
+        if (numberOfEventsToRun == 0)
+        {
+            CompleteEvent();
+        }
     }
 
     public override string EventType => "Parallel Movement";

@@ -33,7 +33,7 @@ public class PixelPerfectMover
     public static float CalculateWholePixelPerfectPosition(float valueWithoutPixelPerfection)
     {
         var modifiedForPixelSize = valueWithoutPixelPerfection / inversePPU;
-        var valueWholePix = (int)(modifiedForPixelSize);
+        var valueWholePix = (int)Math.Floor(modifiedForPixelSize);
 
         if ((modifiedForPixelSize - valueWholePix) * 10 >= 5)
         {

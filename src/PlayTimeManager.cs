@@ -33,8 +33,8 @@ public class PlayTimeManager : MonoBehaviour
             CurrentPlayTime = DataManager.Instance.PlayerData.PlayTime;
             CurrentPlayTime = CurrentPlayTime.Add(new TimeSpan(0, 0, 1));
 
-            // Shows at most 23:59:59 of hours; whole days are not displayed.
-            TimerText.text = CurrentPlayTime.ToString(@"hh\:mm\:ss");
+            // Whole days are counted into the hours, e.g. 25:00:00.
+            TimerText.text = $"{(int)CurrentPlayTime.TotalHours:00}:{CurrentPlayTime:mm\\:ss}";
 
             DataManager.Instance.PlayerData.PlayTime = CurrentPlayTime;
         }

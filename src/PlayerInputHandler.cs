@@ -59,9 +59,9 @@ public class PlayerInputHandler: MonoBehaviour, InputActions.IPlayerActions
 
     public void OnInteract(InputAction.CallbackContext context)
     {
-        if (context.started) {
+        if (context.started && !discardPlayerInput) {
             // Pressed flags follow started and canceled; a performed phase leaves them as they
-            // are.
+            // are, and a press while input is discarded sets nothing.
             InteractPressed = true;
         } else if (context.canceled) {
             InteractPressed = false;
@@ -70,7 +70,7 @@ public class PlayerInputHandler: MonoBehaviour, InputActions.IPlayerActions
 
     public void OnJump(InputAction.CallbackContext context)
     {
-        if (context.started) {
+        if (context.started && !discardPlayerInput) {
             JumpPressed = true;
         } else if (context.canceled) {
             JumpPressed = false;
@@ -93,7 +93,7 @@ public class PlayerInputHandler: MonoBehaviour, InputActions.IPlayerActions
 
     public void OnRunCancel(InputAction.CallbackContext context)
     {
-        if (context.started) {
+        if (context.started && !discardPlayerInput) {
             RunPressed = true;
         } else if (context.canceled) {
             RunPressed = false;

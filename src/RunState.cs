@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class RunState : GroundedState{
     /// <summary>
-    /// Seconds of zero horizontal input built up while running. It is reset only when switching to
-    /// RunStopState.
+    /// Seconds of zero horizontal input built up while running. It is reset when input comes back
+    /// and when switching to RunStopState.
     /// </summary>
     private float currentRunStopDelay;
     /// <summary>
@@ -31,11 +31,13 @@ public class RunState : GroundedState{
             // the state changes.
             this.player.SetVelocityX((this.player.RunningSpeed * this.xInput));
             
-            // The delay only builds up while there is no input. Input coming back does not clear
-            // it, so time gathered from separate releases adds up.
+            // The delay only builds up while there is no input. Input coming back clears it, so
+            // time from separate releases does not add up.
             if (this.xInput == 0) {
                 this.currentRunStopDelay += Time.deltaTime;
-            } 
+            } else {
+                this.currentRunStopDelay = 0f;
+            }
 
             if (!this.player.CanJump) {
                 bool isOnGround = this.player.CheckIfGrounded() || this.player.CheckIfOnSlope();
@@ -46,6 +48,7 @@ public class RunState : GroundedState{
 
             if (((base.jumpInput && this.player.CanJump) && (!this.player.ExecutingEvents))) {
                 base.playerStateMachine.ChangeState(this.player.JumpState);
+                return;
             }
             
             if (this.player.IsOnLadder) {

@@ -134,10 +134,10 @@ public class SaveManager : MonoBehaviour
                     if (save.DataStructures.FindByName("File").ContainsKey("CurrentChapter"))
                         currentChapter = save.DataStructures.FindByName("File")["CurrentChapter"];
 
-                // Example: "Slot 2: <chapter>\nPlay time:01:05 - 03-14-2024". hh wraps past 24
-                // hours.
+                // Example: "Slot 2: <chapter>\nPlay time:01:05 - 03-14-2024". Whole days are
+                // counted into the hours.
                 slotText.text = $"Slot {slotIndex + 1}: {DataManager.Instance.DetermineChapterName(currentChapter)}" +
-                                $"\nPlay time:{save.PlayerData.PlayTime:hh\\:mm} - {save.SaveDateTime:MM-dd-yyyy}";
+                                $"\nPlay time:{(int)save.PlayerData.PlayTime.TotalHours:00}:{save.PlayerData.PlayTime:mm} - {save.SaveDateTime:MM-dd-yyyy}";
             }
         }
     }

@@ -50,6 +50,8 @@ public class ScreenshotManager : MonoBehaviour
         RenderTexture.active = currentRenderTexture;
 
         byte[] textureAsPng = texture2D.EncodeToPNG();
+        // The PNG bytes are all that is kept, so the texture is released.
+        Destroy(texture2D);
 
         screenshotCamera.gameObject.SetActive(false);
 

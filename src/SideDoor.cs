@@ -69,7 +69,7 @@ public class SideDoor : MonoBehaviour
                 if (isInRoom || (
                         player.CurrentVelocity.x > 0f &&
                         doorDirection == SideDoorDirection.Left) || (
-                        player.CurrentVelocity.x < 1f &&
+                        player.CurrentVelocity.x < 0f &&
                         doorDirection == SideDoorDirection.Right))
                 {
                     isInRoom = false;

@@ -191,13 +191,14 @@ public class TransitionManager : MonoBehaviour
         }
 
         // With no transition there is no end animation to wait for, so the event completes right
-        // away.
+        // away and is let go, so a later scene load does not apply it again.
         if (changeMapEvent.ScreenTransitionType != ScreenTransitionType.None)
         {
             completeTransitionAnimation = true;
         }
         else
         {
+            CurrentChangeMapEvent = null;
             changeMapEvent.CompleteEvent();
         }
     }
@@ -246,7 +247,7 @@ public class TransitionManager : MonoBehaviour
         {
             DataManager.Instance.ResetData();
             SoundManager.Instance.StopAll();
-            SoundManager.Instance.ChangeMusic(Resources.Load<AudioClip>("Sound\\Music\\Title"), 1);
+            SoundManager.Instance.ChangeMusic(Resources.Load<AudioClip>("Sound/Music/Title"), 1);
             FindObjectOfType<DayNightManager>().ChangeDay();
         }
 

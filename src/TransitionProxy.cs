@@ -22,7 +22,7 @@ public class TransitionProxy : MonoBehaviour
         // Data is reset and the town music starts before loading, so the new game begins from a
         // clean state.
         DataManager.Instance.ResetData();
-        SoundManager.Instance.ChangeMusic(Resources.Load<AudioClip>("Sound\\Music\\ED_-_Town2"), 1);
+        SoundManager.Instance.ChangeMusic(Resources.Load<AudioClip>("Sound/Music/ED_-_Town2"), 1);
         TransitionManager.Instance.LoadLevel("GalanorVillage", ScreenTransitionType.Fade);
     }
 }

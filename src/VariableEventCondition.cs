@@ -122,8 +122,8 @@ public class VariableEventCondition : ScriptableObject
     private int GetDataFromStructure(string dataStructureName, string dataVariableName)
     {
         // if they specify a data structure, we will always look for it first as they most often will want to use
-        // a user defined structure
-        var dataStructure = DataManager.Instance.DataStructures.FindByName(dataStructureName);
+        // a user defined structure; "System" is the system structure, as in variable events
+        var dataStructure = dataStructureName == "System" ? DataManager.Instance.SystemDataStructure : DataManager.Instance.DataStructures.FindByName(dataStructureName);
         // Sentinel returned when the structure exists but has no such variable.
         int value = -999;
 

@@ -30,6 +30,7 @@ public class WalkState : GroundedState {
 
             if (((base.jumpInput && this.player.CanJump) && (!this.player.ExecutingEvents))) {
                 base.playerStateMachine.ChangeState(this.player.JumpState);
+                return;
             }
             
             if (this.player.IsOnLadder) {

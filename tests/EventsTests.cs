@@ -114,7 +114,9 @@ public class EventsTests
         Next(play);
         Assert.Equal(("Calen", "Can I help the village?"), (play.Text(Speaker), play.Text(Line)));
         Assert.Contains("tint 0.65", play.Fact("portrait Left"));
-        Next(play, 3);
+        Next(play, 2).Do("press Enter", "press Enter");
+        Assert.NotNull(play.Fact("portrait Left"));
+        play.Do("wait 1s");
         Assert.Null(play.Fact("portrait Left"));
         Assert.Null(play.Fact("portrait Right"));
         Assert.Null(play.Text(Line));
@@ -307,6 +309,17 @@ public class EventsTests
     }
 
     [Fact]
+    public void AChoiceWithEveryChoiceHiddenShowsNoSlotsAndThrowsNothing()
+    {
+        using var play = new Play();
+        var hidden = Build.Asset<Choice>("Hidden", c => (c.Text, c.Conditions) = ("Hidden", Events.Variable("File", "K", VariableComparisonOperation.Equals, 1)));
+        Rules(play, Page("Hidden", Events.E<ChoiceEvent>(e => e.Choices.Add(hidden)))).RunEvents(ExecutionTrigger.SystemTrigger);
+        play.Do("wait 3s");
+        Assert.Null(play.Fact("choices"));
+        play.NoErrors();
+    }
+
+    [Fact]
     public void DelaysEndByTimeOrWithTheMovementsAndANewDelayEndsThePendingOne()
     {
         using var play = new Play();
@@ -336,6 +349,7 @@ public class EventsTests
     {
         using var play = new Play();
         var rules = Rules(play, Page("Moves",
+            Events.E<ParallelMovementEvent>(),
             Events.E<MovementEvent>(e => (e.CharacterName, e.Direction, e.Steps, e.TargetName, e.FacingDirectionAfterMove) = ("Runner", MovementDirection.MoveRight, 3, "", FacingDirection.Right)),
             Delay("00:00:00.5"),
             Move(MovementDirection.FaceAwayFromPlayer),

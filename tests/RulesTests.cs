@@ -132,6 +132,8 @@ public class RulesTests : IDisposable
         Assert.True(Condition(VariableComparisonOperation.GreaterThanEqualTo, 5).Evaluate());
         Assert.True(Condition(VariableComparisonOperation.LessThan, 0, "Price").Evaluate());
         Assert.True(Condition(VariableComparisonOperation.NotEquals, 5, "Price").Evaluate());
+        data.SystemDataStructure["Seen"] = 1;
+        Assert.True(Make<VariableEventCondition>(c => (c.FirstVariableDataStructure, c.FirstVariableName, c.CompareAgainstValue) = ("System", "Seen", 1)).Evaluate());
         var unknown = Make<VariableEventCondition>(c => { c.FirstVariableDataStructure = "Nowhere"; c.FirstVariableName = "x"; });
         Assert.Throws<Exception>(() => unknown.Evaluate());
     }

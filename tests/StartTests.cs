@@ -50,6 +50,11 @@ public class StartTests
         Assert.Equal("runStop", play.HeroState);
         play.Do("wait 30");
         Assert.Equal("idle", play.HeroState);
+        play.Do("hold Left X 10", "hold X 2", "hold Left X 10");
+        Assert.Equal("run", play.HeroState);
+        play.Do("wait 1s", "hold Right Space 5");
+        Assert.Equal("inAir", play.HeroState);
+        play.Do("wait 1s");
 
         play.Do("press Space", "wait 5");
         Assert.Equal("inAir", play.HeroState);

@@ -112,6 +112,13 @@ public class WorldTests
         Assert.Equal("2", play.Fact("camera shake"));
         play.Do("wait 2s");
         Assert.Null(play.Fact("camera shake"));
+        var zero = Events.E<CameraShakeEvent>();
+        var shaken = false;
+        zero.OnEventComplete += _ => shaken = true;
+        UnityEngine.Object.FindObjectOfType<CameraEffectsManager>().ExecuteCameraShakeEvent(zero);
+        play.Do("wait 2");
+        Assert.True(shaken);
+        Assert.Null(play.Fact("camera shake"));
 
         var still = Number(play.Fact("camera"));
         play.Do("hold Left 30");
@@ -254,9 +261,10 @@ public class WorldTests
         play.Do("press Z", "wait 1s");
         Assert.Equal("stand, layer idle", play.Fact("dog"));
 
+        GameObject.Find("Greeter").GetComponent<NPC>().Speed = 3;
         var greeter = Number(play.Fact("greeter"));
-        WalkTo(play, 115).Do("wait 3s");
-        Assert.True(Number(play.Fact("greeter")) < greeter - 0.5f, play.Fact("greeter"));
+        WalkTo(play, 115).Do("wait 2s");
+        Assert.True(Number(play.Fact("greeter")) < greeter - 1.5f, play.Fact("greeter"));
 
         var pacer = new System.Collections.Generic.List<float>();
         var wanderer = new System.Collections.Generic.HashSet<string>();
@@ -292,6 +300,13 @@ public class WorldTests
         Assert.Equal(0, DataManager.Instance.DataStructures.FindByName("File")["WorldSurveyor"]);
         play.Do("hold Right 30");
         Assert.True(play.HeroX > 106f);
+
+        var instant = new GameObject("Instant").AddComponent<EventManager>();
+        instant.EventCollection = Events.Collection("Instant", Events.Page("Instant", ExecutionTrigger.SystemTrigger,
+            Events.E<ChangeMapEvent>(e => (e.NewMapName, e.NewGridName, e.WarpToObjectName, e.ScreenTransitionType) = ("Map", "Grid2", "Grid2Entrance", ScreenTransitionType.None))));
+        instant.RunEvents(ExecutionTrigger.SystemTrigger);
+        play.Do("wait 1s", "press M", "wait 1s", "press Down", "press Down", "press Down", "press Down", "press Down", "press Enter", "press Enter", "wait 3s");
+        Assert.Equal("Title", play.Fact("scene"));
         play.NoErrors();
     }
 

@@ -28,6 +28,12 @@ namespace UnityEngine
             set => pixelRectValue = value;
         }
 
+        /// <summary>The part of the screen drawn into, as shares of its width and height.</summary>
+        public Rect rect
+        {
+            set => pixelRect = new Rect(value.x * Screen.width, value.y * Screen.height, value.width * Screen.width, value.height * Screen.height);
+        }
+
         /// <summary>Width over height of the pixel rect.</summary>
         public float aspect
         {

@@ -532,7 +532,8 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Object> registry = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
-        private static string Normalize(string path) => path.Replace('\\', '/').Trim('/');
+        /// <summary>Paths take forward slashes, as the engine's do: one with backslashes finds nothing.</summary>
+        private static string Normalize(string path) => path.Trim('/');
 
         /// <summary>
         /// The host registers what the engine would find under a Resources folder.
@@ -870,7 +871,7 @@ namespace UnityEngine
         internal static void Destroy(Object obj, bool immediate)
         {
             if (obj == null) return;
-            if (obj is ScriptableObject)
+            if (!(obj is GameObject) && !(obj is Component))
             {
                 obj.destroyed = true;
                 return;

@@ -65,6 +65,8 @@ namespace GameScripts.EventManagers
         /// </summary>
         private void CheckAndCloseDialog(BaseEvent currentEvent)
         {
+            // The line is let go at once, so a later Submit cannot complete it a second time.
+            this.currentEvent = null;
             var nextEvent = currentEvent.PeekNextEvent();
             var shouldKeepPanelOpen = nextEvent is ConversationDialogEvent || nextEvent is ConversationSetExpressionEvent;
             if (shouldKeepPanelOpen)
