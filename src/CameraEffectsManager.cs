@@ -28,9 +28,12 @@ public class CameraEffectsManager : MonoBehaviour
         {
             //complete the previous event so it cleans itself up
             currentShakeEvent.CompleteEvent();
-            // The camera goes back to its state from before the running shake, which BeginShake
-            // saves again.
-            gameCamera.enabled = currentCameraState;
+        }
+        else
+        {
+            // Saved only when no shake runs, so a replacing shake keeps the state from before the
+            // first one.
+            currentCameraState = gameCamera.enabled;
         }
 
         currentShakeEvent = cameraShakeEvent;
@@ -49,8 +52,6 @@ public class CameraEffectsManager : MonoBehaviour
     {
         // A disabled camera is enabled just for the shake, and the Update timer restores its
         // earlier state.
-        currentCameraState = gameCamera.enabled;
-
         if (!currentCameraState)
         {
             gameCamera.enabled = true;
