@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class RunState : GroundedState{
     /// <summary>
-    /// Seconds of zero horizontal input built up while running. It is reset when input comes back
-    /// and when switching to RunStopState.
+    /// Seconds of zero horizontal input built up while running. It is reset when the run starts,
+    /// when input comes back and when switching to RunStopState.
     /// </summary>
     private float currentRunStopDelay;
     /// <summary>
@@ -21,6 +21,8 @@ public class RunState : GroundedState{
         // No friction while moving, so the set horizontal speed is not slowed by contact with the
         // ground.
         player.ApplyNoFriction();
+        // A new run starts without delay left over from an earlier one.
+        this.currentRunStopDelay = 0f;
     }
 
     public override void LogicUpdate(){

@@ -52,6 +52,10 @@ public class StartTests
         Assert.Equal("idle", play.HeroState);
         play.Do("hold Left X 10", "hold X 2", "hold Left X 10");
         Assert.Equal("run", play.HeroState);
+        play.Do("hold Right X 20", "hold X Space 1");
+        while (play.HeroState != "run") play.Do("hold Right X 1");
+        play.Do("wait 2");
+        Assert.Equal("run", play.HeroState);
         play.Do("wait 1s", "hold Right Space 5");
         Assert.Equal("inAir", play.HeroState);
         play.Do("wait 1s");
