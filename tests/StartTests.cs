@@ -53,7 +53,7 @@ public class StartTests
         play.Do("hold Left X 10", "hold X 2", "hold Left X 10");
         Assert.Equal("run", play.HeroState);
         play.Do("hold Right X 20", "hold X Space 1");
-        while (play.HeroState != "run") play.Do("hold Right X 1");
+        for (var step = 0; step < 60 && play.HeroState != "run"; step++) play.Do("hold Right X 1");
         play.Do("wait 2");
         Assert.Equal("run", play.HeroState);
         play.Do("wait 1s", "hold Right Space 5");
