@@ -215,7 +215,7 @@ public class CameraSync : MonoBehaviour
             // resolution independent stretch behaviour). For supporting fixed pixel FOV we need
             // to handle our FOV change ourselves.
             var pixelRectAspectRatio = (pixelRect == Rect.zero) ?
-                ((float)screenWidth / (float)screenHeight) :
+                ((float)screenWidth / screenHeight) :
                 (pixelRect.width / pixelRect.height);
             orthoSize = refResolutionX / pixelRectAspectRatio * 0.5f / assetsPPU;
         }

@@ -51,10 +51,7 @@ public class ChoiceSlot : MonoBehaviour, ISelectHandler
         }
         else
         {
-            var totalChoicesFloat = (float)totalChoices;
-            var choiceIndexFloat = (float)choiceIndex;
-
-            choiceScrollbar.value = 1 - (choiceIndexFloat / totalChoicesFloat);
+            choiceScrollbar.value = 1 - ((float)choiceIndex / totalChoices);
         }
     }
 }

@@ -275,7 +275,7 @@ public class DataManager : MonoBehaviour
                 prefabGameObject.transform.SetParent(parallaxBGs.transform);
                 foreach (ParallaxLayerState layerState in parallaxState.ParallaxLayerStates)
                 {
-                    var parallaxEffect = (ParallaxEffect)prefabGameObject.transform.Find(layerState.LayerName).GetComponent<ParallaxEffect>();
+                    var parallaxEffect = prefabGameObject.transform.Find(layerState.LayerName).GetComponent<ParallaxEffect>();
                     // The effect is disabled while both positions are written, so it cannot update
                     // from a half-restored state, and is then enabled again.
                     parallaxEffect.enabled = false;

@@ -63,8 +63,7 @@ public class InventoryDataStructure : List<Item>
     public Item GetExistingItem(Item itemToSearchFor)
     {
         // SingleOrDefault throws if two entries share a name, which Add prevents by merging.
-        var existingItem = this.SingleOrDefault(items => items.Name.Equals(itemToSearchFor.Name, StringComparison.InvariantCultureIgnoreCase));
-        return existingItem;
+        return this.SingleOrDefault(items => items.Name.Equals(itemToSearchFor.Name, StringComparison.InvariantCultureIgnoreCase));
     }
 
     new public void Remove(Item itemToRemove)

@@ -36,8 +36,7 @@ public class InventorySlot : MonoBehaviour, ISelectHandler
         {
             itemThumbnail.sprite = BackingItem.Thumbnail;
             // A count is shown only for stacks; a single item shows no number.
-            var itemQuanitityText = BackingItem.Quantity > 1 ? BackingItem.Quantity.ToString() : string.Empty;
-            itemQuantity.text = itemQuanitityText;
+            itemQuantity.text = BackingItem.Quantity > 1 ? BackingItem.Quantity.ToString() : string.Empty;
         }
     }
 

@@ -245,7 +245,7 @@ public class NPC : Character {
             var currentDistance = gameObject.transform.position - startingPosition;
             // Within 0.5 units on both axes it snaps exactly onto the start point and stops.
             if (currentDistance.x < 0.5 && currentDistance.x > -0.5 && currentDistance.y < 0.5 && currentDistance.y > -0.5) {
-                gameObject.transform.position = new Vector3(startingPosition.x, startingPosition.y, startingPosition.z);
+                gameObject.transform.position = startingPosition;
                 StopNPCMovement();
             }
             else {

@@ -55,9 +55,7 @@ public class ScrollableItem : MonoBehaviour, ISelectHandler
                 return;
             }
 
-            var numerator = (float)count - 1;
-            var otherNum = (float)thisIndex;
-            scrollbar.value = 1.0f - (otherNum / numerator);
+            scrollbar.value = 1.0f - ((float)thisIndex / (count - 1));
         }
     }
 }

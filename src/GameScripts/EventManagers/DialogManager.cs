@@ -158,10 +158,9 @@ namespace GameScripts.EventManagers
             var dialogPostion = characterGameObject.transform.Find("DialogPosition");
             // Converts the speaker's DialogPosition child to screen space because the bubble lives
             // on a screen-space canvas.
-            var screenToWorldPoint = Camera.main.WorldToScreenPoint(dialogPostion.transform.position);
+            var screenPoint = Camera.main.WorldToScreenPoint(dialogPostion.transform.position);
             //Spawn the dialog box.
-            var tempPos = new Vector3(screenToWorldPoint.x, screenToWorldPoint.y, screenToWorldPoint.z);
-            dialogBox.position = tempPos;
+            dialogBox.position = screenPoint;
             var corners = new Vector3[4];
             dialogBox.GetComponent<RectTransform>().GetWorldCorners(corners);
             // If any corner falls outside the screen the bubble is flipped once; it is not checked
