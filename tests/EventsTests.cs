@@ -4,8 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 3 to 12 played with keys against the village's villagers (Villagers.cs), then the rules
-/// they rest on, each run on an event page of its own in the village.
+/// Interactions, event pages, bubbles, conversations, choices, messages, items, variables and
+/// movements played with keys against the village's villagers (Villagers.cs), then the rules they
+/// rest on, each run on an event page of its own in the village.
 /// </summary>
 public class EventsTests
 {
@@ -28,7 +29,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job03_TheEmoteShowsAndEachTriggerStartsItsPage()
+    public void TheEmoteShowsAndEachTriggerStartsItsPage()
     {
         using var play = new Play();
         play.NewGame().Do("hold Right 25");
@@ -52,7 +53,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job04_JumpsRestartsNewInteractionsAndOnceEventsShapeTheChild()
+    public void JumpsRestartsNewInteractionsAndOnceEventsShapeTheChild()
     {
         using var play = new Play();
         play.NewGame().Do("hold Left 155", "press Z", "wait 1s");
@@ -72,7 +73,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job05_BubblesTypeKeepTheSpeakerPickTheirSpriteAndCloseWhenTimed()
+    public void BubblesTypeKeepTheSpeakerPickTheirSpriteAndCloseWhenTimed()
     {
         using var play = new Play();
         play.NewGame().Do("hold Right 25", "press Z", "wait 15");
@@ -104,7 +105,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job06_ConversationPlacesDimsAndRemovesPortraits()
+    public void ConversationPlacesDimsAndRemovesPortraits()
     {
         using var play = new Play();
         play.NewGame().Do("hold Right 290", "press Z", "wait 1s");
@@ -125,7 +126,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job07_ChoicesListWhatTheirConditionsAllowAndSetOrJump()
+    public void ChoicesListWhatTheirConditionsAllowAndSetOrJump()
     {
         using var play = new Play();
         play.NewGame().Do("hold Right 290", "press Z", "wait 1s");
@@ -150,7 +151,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job08_MessageNarrationAndImageAdvanceWithSubmit()
+    public void MessageNarrationAndImageAdvanceWithSubmit()
     {
         using var play = new Play();
         play.NewGame().Do("hold Right 100", "press Down", "wait 1s");
@@ -170,7 +171,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job09_ItemsAreAddedWithTheObtainedScreenAndRemoved()
+    public void ItemsAreAddedWithTheObtainedScreenAndRemoved()
     {
         using var play = new Play();
         play.NewGame().Do("hold Right 330", "press Z", "wait 1s");
@@ -191,7 +192,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job10_TheArrivalSetsAddsSubtractsMultipliesDividesAndClears()
+    public void TheArrivalSetsAddsSubtractsMultipliesDividesAndClears()
     {
         using var play = new Play();
         play.NewGame();
@@ -201,7 +202,7 @@ public class EventsTests
     }
 
     [Fact]
-    public void Job11And12_TheRunnerMovesWaitsWarpsTurnsAndMovesWithTheHero()
+    public void TheRunnerMovesWaitsWarpsTurnsAndMovesWithTheHero()
     {
         using var play = new Play();
         play.NewGame().Do("hold Left 200", "press Z", "wait 1s", "press Enter", "wait 30");
